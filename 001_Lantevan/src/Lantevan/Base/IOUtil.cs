@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Lantevan.Base
+{
+    public class IOUtil
+    {
+        public IOUtil()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class PushAdUtil : MonoBehaviour
+{
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}

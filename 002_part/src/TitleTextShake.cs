@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class TitleTextShake : MonoBehaviour {
+    private Vector3 origPos;
+    public float ShakeDistance = 10;
+	// Use this for initialization
+	void Start () {
+	
+	}
+    public void StartShake(bool LeftOrRight)
+    {
+        origPos = transform.position;
+        if(LeftOrRight)
+        {
+            OnShakeLeft();
+        }
+        else
+        {
+            OnShakeRight();
+        }
+    }
+    void OnShakeRight()
+    {
+        iTween.MoveTo(gameObject, iTween.Hash("x", origPos.x - ShakeDistance, "time", 0.5f, 
+                                "oncomplete", "OnShakeLeft", "completetarget", gameObject, "easetype", "easeInOutSine"));
+    }
+    void OnShakeLeft()
+    {
+        iTween.MoveTo(gameObject, iTween.Hash("x", origPos.x + ShakeDistance, "time", 0.5f,
+                                "oncomplete", "OnShakeRight", "completetarget", gameObject, "easetype", "easeInOutSine"));
+    }
+    public void StopShake()
+    {
+        iTween.Stop(gameObject);
+    }
+	// Update is called once per frame
+	void Update () {
+	
+	}
+}
