@@ -177,6 +177,7 @@ public static class GlobalGameData {
 		
 		CurrentRunDistance = 0f;
 		ThisTimeBoostRunDistance = 0f;
+		ThisTimeOneTimeBoostRunDistance = 0f;
 
 		DeltaDistance = 0f;
 		
