@@ -12,6 +12,7 @@ using UnityEngine;
 public static class Program
 {
     static readonly Dictionary<SpriteText, string> shown = new Dictionary<SpriteText, string>();
+    static List<GameObject> panelsShown = new List<GameObject>();
     static string lastLine;
     static int repeats;
 
@@ -112,8 +113,12 @@ public static class Program
                 Engine.Frame();
                 return true;
             case "show":
-                foreach (SpriteText text in Live<SpriteText>().Where(t => t.Text.Length > 0))
+                foreach (SpriteText text in Texts().Where(t => t.Text.Length > 0))
                     Console.WriteLine("  " + text.name + ": " + text.Text);
+                Console.WriteLine("  on screen: " + string.Join(", ", Scenes.Panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name)));
+                CarControl car = GlobalGameData.CurrentCarObject;
+                if (Engine.LoadedScene == "Game" && car != null)
+                    Console.WriteLine("  bars: HP " + car.HP + "/" + car.HPMax + (car.IsHaveMP ? ", MP " + car.MP + "/" + car.MPMax : string.Empty));
                 foreach (KeyValuePair<Texture, Rect> draw in GUI.Drawn)
                     Console.WriteLine("  gui " + draw.Key.name + " " + draw.Value);
                 return true;
@@ -122,6 +127,12 @@ public static class Program
         }
         Console.WriteLine("(commands: wait S, send OBJECT METHOD [ARG], touch down|up, slide up, swipe left|right, tilt X, key escape, slider V, show, quit)");
         return true;
+    }
+
+    /// <summary>The texts on screen: active, and drawn (renderer on).</summary>
+    public static IEnumerable<SpriteText> Texts()
+    {
+        return Live<SpriteText>().Where(t => t.renderer == null || t.renderer.enabled);
     }
 
     /// <summary>The components of a type on active scene objects, in scene order.</summary>
@@ -149,7 +160,11 @@ public static class Program
     static void EndCommand()
     {
         Flush();
-        foreach (SpriteText text in Live<SpriteText>())
+        List<GameObject> panels = Scenes.Panels.Where(p => p != null && p.activeInHierarchy).ToList();
+        foreach (GameObject panel in panels.Except(panelsShown)) Console.WriteLine("  [+" + panel.name + "]");
+        foreach (GameObject panel in panelsShown.Except(panels).Where(p => p != null && Scenes.Panels.Contains(p))) Console.WriteLine("  [-" + panel.name + "]");
+        panelsShown = panels;
+        foreach (SpriteText text in Texts())
         {
             if (shown.TryGetValue(text, out string before) && before == text.Text) continue;
             if (before != null || text.Text.Length > 0) Console.WriteLine("  " + text.name + ": " + text.Text);

@@ -27,8 +27,12 @@ public static class Scenes
         "InGameGetCoin7", "InGameGetCoin8"
     };
 
+    /// <summary>Art that tells the player something (pages, dialogs, hints): the host names those on screen.</summary>
+    public static List<GameObject> Panels = new List<GameObject>();
+
     public static void Build(string scene)
     {
+        Panels = new List<GameObject>();
         if (scene == "Store") Store();
         else if (scene == "Game") Game();
         else throw new ArgumentException("no scene named " + scene);
@@ -55,6 +59,12 @@ public static class Scenes
     }
 
     static GameObject Prefab(GameObject go) { return Engine.Prefab(go); }
+
+    static GameObject Panel(GameObject go)
+    {
+        Panels.Add(go);
+        return go;
+    }
 
     static Texture2D Tex(string name, int width, int height) { return new Texture2D(width, height) { name = name }; }
 
@@ -224,6 +234,7 @@ public static class Scenes
         notification.noPress = Tex("noPress", 120, 60);
         notification.transform.position = new Vector3(20, 200, 0);
         notification.gameObject.SetActive(false);
+        Panel(notification.gameObject);
 
         AudioManager audio = Audio();
         CoinTextChange totalCoin = CoinText("TotalCoinText");
@@ -245,26 +256,26 @@ public static class Scenes
         store.VehicleLine = Obj("VehicleLine", null, false);
         store.TitleCam = titleCam.gameObject;
         store.StoreCam = storeCam.gameObject;
-        store.DayReward = Obj("DayReward", store.transform, false);
+        store.DayReward = Panel(Obj("DayReward", store.transform, false));
         store.DayReward.AddComponent<AutoRotate>();
         store.PageVehicleRoot = Obj("Vehicles", store.transform);
         store.PageVehicles = new GameObject[CarNames.Length];
         store.UpgradeItems = new UpgradeItemLogic[CarNames.Length];
         for (int i = 0; i < CarNames.Length; i++)
         {
-            store.PageVehicles[i] = Obj("Page." + CarNames[i], store.PageVehicleRoot.transform);
+            store.PageVehicles[i] = Panel(Obj("Page." + CarNames[i], store.PageVehicleRoot.transform));
             store.UpgradeItems[i] = CarPage((CarType)i, store.PageVehicles[i].transform, totalCoin, totalGold);
         }
-        store.GuideObj = Obj("StoreGuide", store.transform);
+        store.GuideObj = Obj("StoreGuide", store.transform, false);
         store.Guide_Arrow = Obj("StoreGuide.Arrow", store.GuideObj.transform);
         store.Guide_Arrow.AddComponent<MoveRightLeft>();
-        store.Guide_Focus = Obj("StoreGuide.Focus", store.GuideObj.transform);
-        store.Guide_DialogStep = Enumerable.Range(0, 5).Select(i => Obj("StoreGuide.Step" + i, store.GuideObj.transform)).ToArray();
-        store.PageItems = Obj("Items", store.transform, false);
+        store.Guide_Focus = Panel(Obj("StoreGuide.Focus", store.GuideObj.transform));
+        store.Guide_DialogStep = Enumerable.Range(0, 5).Select(i => Panel(Obj("StoreGuide.Step" + i, store.GuideObj.transform))).ToArray();
+        store.PageItems = Panel(Obj("Items", store.transform, false));
         store.PageItems.transform.localPosition = new Vector3(0, -300, 0);
-        store.PageGetCoins = Obj("GetCoins", store.transform, false);
+        store.PageGetCoins = Panel(Obj("GetCoins", store.transform, false));
         store.PageGetCoins.transform.localPosition = new Vector3(0, -300, 0);
-        store.TaskMan = TaskList("StoreTasks").gameObject;
+        store.TaskMan = Panel(TaskList("StoreTasks").gameObject);
         store.ItemLists = Script<UIScrollList>("Items.List", store.PageItems.transform);
         store.CoinLists = Script<UIScrollList>("GetCoins.List", store.PageGetCoins.transform);
 
@@ -282,10 +293,10 @@ public static class Scenes
         coins.CoinPrices = new[] { "$2.99", "$1.99", "$4.99", "$9.99", "$2.99", "$7.99", "$19.99", "$19.99" };
         coins.AddCoinCount = new[] { 0, 30000, 100000, 300000, 0, 0, 0, 300000 };
         coins.AddGoldCoinCount = new[] { 0, 0, 0, 0, 500, 2000, 3000, 3000 };
-        coins.JFQDesc = Obj("BuyCoin.JFQDesc", coins.transform, false);
-        coins.JFQAddCoin = Obj("BuyCoin.JFQAddCoin", coins.transform, false);
+        coins.JFQDesc = Panel(Obj("BuyCoin.JFQDesc", coins.transform, false));
+        coins.JFQAddCoin = Panel(Obj("BuyCoin.JFQAddCoin", coins.transform, false));
         coins.JFQAddCoinCount = Script<SpriteText>("BuyCoin.JFQAddCoinCount", coins.JFQAddCoin.transform, false);
-        coins.PleaseWaitDialog = Obj("BuyCoin.PleaseWait", coins.transform, false);
+        coins.PleaseWaitDialog = Panel(Obj("BuyCoin.PleaseWait", coins.transform, false));
         Fill(coins, null, "CoinTexts", 8);
 
         TitleUIControl title = Script<TitleUIControl>("TitleUI");
@@ -298,17 +309,17 @@ public static class Scenes
         title.CameraAudioLis = titleCam.GetComponent<AudioListener>();
         title.LoadingPageText = loadingText;
         title.LoadingPage = Obj("Loading.Title", null, false);
-        title.TitleAll = Obj("TitleAll", title.transform, false);
+        title.TitleAll = Panel(Obj("TitleAll", title.transform, false));
         foreach (string part in new[] { "TitleBtns", "GuideBtn", "GameStateBtn", "TitleBoard", "LightBPoint", "Light1", "Light2" })
             typeof(TitleUIControl).GetField(part).SetValue(title, Obj("TitleUI." + part, title.TitleAll.transform));
         title.GameStateBtn.AddComponent<AutoShine2Color>().mesh = title.GameStateBtn;
         title.LeftDay = Script<PackedSprite>("TitleUI.LeftDay", title.TitleAll.transform);
         title.LeftDayText = Script<SpriteText>("TitleUI.LeftDayText", title.TitleAll.transform);
-        title.Title_Profile = Obj("Profile", title.transform);
+        title.Title_Profile = Panel(Obj("Profile", title.transform, false));
         foreach (string stat in new[] { "TotalRun", "OneTimeRun", "TotalDestroy", "OneTileDestroy", "BestCombo" })
             typeof(TitleUIControl).GetField(stat).SetValue(title, Script<SpriteText>("Profile." + stat, title.Title_Profile.transform));
-        title.Title_Credit = Obj("Credits", title.transform);
-        title.MoreGameDlg = Obj("TitleUI.MoreGameDlg", title.transform, false);
+        title.Title_Credit = Panel(Obj("Credits", title.transform, false));
+        title.MoreGameDlg = Panel(Obj("TitleUI.MoreGameDlg", title.transform, false));
         title.AudioMusicParent = Obj("TitleUI.AudioMusicParent", title.transform);
         title.AudioRadioBtn = AudioButtons(audio, title.AudioMusicParent.transform).AudioRadioBtn;
         Fill(store);
@@ -334,7 +345,7 @@ public static class Scenes
         upgrade.UpgradeBtn1 = Obj(upgrade.name + ".UpgradeBtn1", upgrade.Upgrades[0].transform);
         upgrade.UpgradeBtn2 = Obj(upgrade.name + ".UpgradeBtn2", upgrade.Upgrades[1].transform);
         if (upgrade.UpgradeCount == 3) upgrade.UpgradeBtn3 = Obj(upgrade.name + ".UpgradeBtn3", upgrade.Upgrades[2].transform);
-        upgrade.InfoPage = Obj(upgrade.name + ".InfoPage", page, false);
+        upgrade.InfoPage = Panel(Obj(upgrade.name + ".InfoPage", null, false));
         Fill(upgrade, page, "SkillDesc1", 3, "SkillDesc2", 3, "SkillDesc3", 3, "CarDesc", 3, "Coins", 3);
         return upgrade;
     }
@@ -392,20 +403,22 @@ public static class Scenes
         ui.CompleteTaskShow.IsInitMove = false;
         Fill(ui.CompleteTaskShow, null, "Boxes", 0);
         ui.DashCount = Obj("DashButton", hud.transform);
+        ui.DashCount.transform.localPosition = new Vector3(-150, 0, 0);
         ui.MegaDashCount = Obj("MegaDashButton", hud.transform);
+        ui.MegaDashCount.transform.localPosition = new Vector3(150, 0, 0);
         follow.DashCount = ui.DashCount;
         follow.MegaDashCount = ui.MegaDashCount;
         follow.DashCountText = Script<SpriteText>("DashButton.Count", ui.DashCount.transform);
         follow.MegaDashCountText = Script<SpriteText>("MegaDashButton.Count", ui.MegaDashCount.transform);
-        follow.LastCarSkillBtns = Obj("LastCarButtons", hud.transform);
+        follow.LastCarSkillBtns = Panel(Obj("LastCarButtons", hud.transform));
         ui.LastCarSkillLeftBtn = Obj("LastCarButtons.Fly", follow.LastCarSkillBtns.transform);
         ui.LastCarSkillRightBtn = Obj("LastCarButtons.Explode", follow.LastCarSkillBtns.transform);
         ui.HPObject = Obj("HP", hud.transform);
         ui.MPObject = Obj("MP", hud.transform);
-        ui.ResumeDlg = Obj("PauseDialog", hud.transform);
+        ui.ResumeDlg = Panel(Obj("PauseDialog", hud.transform));
         ui.RestartBtn = Obj("PauseDialog.Restart", ui.ResumeDlg.transform);
         ui.theAudioBtnController = AudioButtons(audio, ui.ResumeDlg.transform);
-        ui.AskRecoverDialog = Obj("ReviveDialog", hud.transform);
+        ui.AskRecoverDialog = Panel(Obj("ReviveDialog", hud.transform));
         ui.RecoverCount = Script<SpriteText>("ReviveDialog.Count", ui.AskRecoverDialog.transform);
         ui.SensitivitySlider = Script<UISlider>("Sensitivity", ui.ResumeDlg.transform);
         ui.SensitivitySlider.Script = ui;
@@ -421,9 +434,9 @@ public static class Scenes
         hudText.BestDistance = Script<SpriteText>("BestDistance", hud.transform);
         hudText.CoinCountText = Script<SpriteText>("Coins", hud.transform);
         hudText.FeiDieDistance = Script<SpriteText>("UFODistance", hud.transform);
-        hudText.GuideOverDialog = Obj("GuideOverDialog", hud.transform);
+        hudText.GuideOverDialog = Panel(Obj("GuideOverDialog", hud.transform));
         hudText.GuideOverDialog_Title = Obj("GuideOverDialog.Title", hudText.GuideOverDialog.transform);
-        hudText.GuideOverDialog_Play = Obj("GuideOverDialog.Play", hudText.GuideOverDialog.transform);
+        hudText.GuideOverDialog_Play = Panel(Obj("GuideOverDialog.Play", hudText.GuideOverDialog.transform));
         hudText.GuideEndBox = WireBox(Script<OpenBox>("GuideOverDialog.Box", hudText.GuideOverDialog.transform));
         hudText.DistanceShowGround = Enumerable.Range(0, 10).Select(i =>
         {
@@ -433,7 +446,7 @@ public static class Scenes
         }).ToArray();
         Fill(hudText);
 
-        end.gameObject.SetActive(false);
+        Panel(end.gameObject).SetActive(false);
         end.BlackMask = Obj("EndMenu.BlackMask", end.transform);
         end.TaskMan = tasks;
         end.TotalCoinText = CoinText("EndMenu.TotalCoin", end.transform);
@@ -443,17 +456,17 @@ public static class Scenes
         end.StoreHint = Obj("EndMenu.StoreHint", end.transform);
         end.StoreHint.AddComponent<MoveUpDown>();
         end.HideTaskMask = Obj("EndMenu.TaskMask", null, false);
-        end.PromptRateDlg = Obj("RateDialog", null, false);
-        end.MoreGameDlg = Obj("MoreGameDialog", null, false);
+        end.PromptRateDlg = Panel(Obj("RateDialog", null, false));
+        end.MoreGameDlg = Panel(Obj("MoreGameDialog", null, false));
         end.LoadingPages = ui.LoadingPages;
         end.LoadingText = ui.LoadingText;
         Fill(end);
 
         GameObject hp = Obj("HP.Bar", ui.HPObject.transform), hpBg = Obj("HP.Back", ui.HPObject.transform);
         GameObject mp = Obj("MP.Bar", ui.MPObject.transform), mpBg = Obj("MP.Back", ui.MPObject.transform), mpFlag = Obj("MP.Flag", ui.MPObject.transform);
-        GameObject tipBox = Obj("TipGetBox", hud.transform);
+        GameObject tipBox = Panel(Obj("TipGetBox", hud.transform, false));
         PackedSprite tipBoxBox = Script<PackedSprite>("TipGetBox.Box", tipBox.transform);
-        GameObject guideDrag = Obj("GuideDrag", hud.transform, false);
+        GameObject guideDrag = Panel(Obj("GuideDrag", hud.transform, false));
         GameObject guideHand = Obj("GuideDrag.Hand", guideDrag.transform);
         GameObject coin = Coin("Coin", 1);
         GameObject[] crashes = { Prefab(Obj("Wreck1")), Prefab(Obj("Wreck2")) };
@@ -495,7 +508,7 @@ public static class Scenes
             car.IsNeedShowDragHint = type == CarType.Muscle || type == CarType.Fly || type == CarType.Bat || type == CarType.Tank || type == CarType.Last;
             car.baseGamingState = type == CarType.Fly ? GamingState.Guide_Fly : type == CarType.Tank ? GamingState.Guide_Tank : GamingState.Guide_Tilt;
             int hints = type == CarType.Car7 ? 7 : type == CarType.Fly || type == CarType.Tank ? 3 : 0;
-            car.Hints = Enumerable.Range(0, hints).Select(h => Obj(CarNames[i] + ".Hint" + h, hud.transform, false)).ToArray();
+            car.Hints = Enumerable.Range(0, hints).Select(h => Panel(Obj(CarNames[i] + ".Hint" + h, hud.transform, false))).ToArray();
             car.HPBar = hp; car.HPBarBG = hpBg; car.MPBar = mp; car.MPBarBG = mpBg; car.MPBarFlag = mpFlag; car.MPObject = ui.MPObject;
             car.TipGetBox = tipBox; car.TipGetBoxBox = tipBoxBox; car.GuideDrag = guideDrag; car.GuideDragHand = guideHand;
             car.BlackMask = blackMask; car.EndMenu = end.gameObject; car.theEnemyManager = enemies;

@@ -1,0 +1,84 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a clean process state: the scene is unloaded and every static of the
+/// engine, the stand-ins, the game and the host is set back to its start value.
+/// </summary>
+public abstract class GameTest
+{
+    protected readonly List<string> Log = new List<string>();
+    static readonly List<KeyValuePair<FieldInfo, object>> start = Snapshot();
+
+    static List<KeyValuePair<FieldInfo, object>> Snapshot()
+    {
+        List<KeyValuePair<FieldInfo, object>> values = new List<KeyValuePair<FieldInfo, object>>();
+        foreach (Assembly assembly in new[] { typeof(Engine).Assembly, typeof(GlobalGameData).Assembly, typeof(Scenes).Assembly })
+            foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+            {
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly) values.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
+            }
+        return values;
+    }
+
+    /// <summary>A fresh copy of a start value: arrays and collections copied, other objects made anew.</summary>
+    static object Fresh(object value)
+    {
+        if (value == null || value is string || value is Delegate || value.GetType().IsValueType || value is UnityEngine.Object) return value;
+        if (value is Array array) return array.Clone();
+        ConstructorInfo empty = value.GetType().GetConstructor(Type.EmptyTypes);
+        if (empty == null) return value;
+        object copy = empty.Invoke(null);
+        if (value is System.Collections.IDictionary map)
+            foreach (System.Collections.DictionaryEntry e in map) ((System.Collections.IDictionary)copy)[e.Key] = e.Value;
+        else if (value is System.Collections.IEnumerable items)
+            foreach (object item in items) value.GetType().GetMethod("Add").Invoke(copy, new[] { item });
+        return copy;
+    }
+
+    protected GameTest()
+    {
+        Engine.Clear();
+        foreach (KeyValuePair<FieldInfo, object> field in start) field.Key.SetValue(null, Fresh(field.Value));
+        Engine.Output = Log.Add;
+        Engine.SceneBuilder = Scenes.Build;
+        UnityEngine.Random.seed = 7;
+    }
+
+    protected static void Load(string scene)
+    {
+        Engine.Load(scene);
+        Engine.Frame();
+    }
+
+    protected static void Run(float seconds) { Engine.Run(seconds); }
+
+    /// <summary>What the host's typed command does.</summary>
+    protected static void Do(string command) { Program.Command(command.Split(' ')); }
+
+    protected static void Send(string target, string method, object arg = null)
+    {
+        GameObject go = GameObject.Find(target);
+        Assert.True(go != null, "no active object " + target);
+        go.SendMessage(method, arg);
+        Engine.Frame();
+    }
+
+    protected static GameObject Find(string name) { return Engine.All().First(g => g.name == name); }
+
+    protected static T Get<T>(string name) where T : Component { return Find(name).GetComponent<T>(); }
+
+    protected static string Text(string name) { return Get<SpriteText>(name).Text; }
+
+    protected static bool Shown(string name) { return Find(name).activeInHierarchy; }
+
+    protected void NoErrors() { Assert.Empty(Engine.Errors); }
+}
