@@ -279,24 +279,24 @@ public static class Scenes
         store.ItemLists = Script<UIScrollList>("Items.List", store.PageItems.transform);
         store.CoinLists = Script<UIScrollList>("GetCoins.List", store.PageGetCoins.transform);
 
-        BuyItemLogic items = Script<BuyItemLogic>("BuyItem", store.PageItems.transform);
+        BuyItemLogic items = Script<BuyItemLogic>("ItemShop", store.PageItems.transform);
         items.TotalCoinText = totalCoin;
         items.TotalGoldCoinText = totalGold;
         items.theStoreMenu = store;
         items.MagnetUpgradePrice = new[] { 0, 2000, 5000, 10000, 20000 };
         Fill(items);
 
-        BuyCoinLogic coins = Script<BuyCoinLogic>("BuyCoin", store.PageGetCoins.transform);
+        BuyCoinLogic coins = Script<BuyCoinLogic>("CoinShop", store.PageGetCoins.transform);
         coins.TotalCoinText = totalCoin;
         coins.TotalGoldCoinText = totalGold;
         coins.BlackMask = blackMask;
         coins.CoinPrices = new[] { "$2.99", "$1.99", "$4.99", "$9.99", "$2.99", "$7.99", "$19.99", "$19.99" };
         coins.AddCoinCount = new[] { 0, 30000, 100000, 300000, 0, 0, 0, 300000 };
         coins.AddGoldCoinCount = new[] { 0, 0, 0, 0, 500, 2000, 3000, 3000 };
-        coins.JFQDesc = Panel(Obj("BuyCoin.JFQDesc", coins.transform, false));
-        coins.JFQAddCoin = Panel(Obj("BuyCoin.JFQAddCoin", coins.transform, false));
-        coins.JFQAddCoinCount = Script<SpriteText>("BuyCoin.JFQAddCoinCount", coins.JFQAddCoin.transform, false);
-        coins.PleaseWaitDialog = Panel(Obj("BuyCoin.PleaseWait", coins.transform, false));
+        coins.JFQDesc = Panel(Obj("CoinShop.JFQDesc", coins.transform, false));
+        coins.JFQAddCoin = Panel(Obj("CoinShop.JFQAddCoin", coins.transform, false));
+        coins.JFQAddCoinCount = Script<SpriteText>("CoinShop.JFQAddCoinCount", coins.JFQAddCoin.transform, false);
+        coins.PleaseWaitDialog = Panel(Obj("CoinShop.PleaseWait", coins.transform, false));
         Fill(coins, null, "CoinTexts", 8);
 
         TitleUIControl title = Script<TitleUIControl>("TitleUI");
