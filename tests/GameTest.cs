@@ -74,6 +74,8 @@ public abstract class GameTest
 
     protected static GameObject Find(string name) { return Engine.All().First(g => g.name == name); }
 
+    protected static GameObject Spawner(string name) { return Find("Spawner." + name); }
+
     protected static T Get<T>(string name) where T : Component { return Find(name).GetComponent<T>(); }
 
     protected static string Text(string name) { return Get<SpriteText>(name).Text; }
@@ -81,4 +83,51 @@ public abstract class GameTest
     protected static bool Shown(string name) { return Find(name).activeInHierarchy; }
 
     protected void NoErrors() { Assert.Empty(Engine.Errors); }
+
+    /// <summary>A run with the car chosen in the store, past the tutorial, once the car has landed.</summary>
+    protected static CarControl StartRun(CarType car, bool emptyRoad = true)
+    {
+        PlayerPrefs.SetInt("IsGuidePass", 1);
+        PlayerPrefs.SetInt("StoreGuideOver", 1);
+        PlayerPrefs.SetInt("UsingCar", (int)car);
+        Load("Game");
+        if (emptyRoad) EmptyRoad();
+        Run(3);
+        Assert.False(GlobalGameData.CurrentCarObject.IsOpening);
+        return GlobalGameData.CurrentCarObject;
+    }
+
+    /// <summary>Stops the spawners, so a test places what the car meets.</summary>
+    protected static void EmptyRoad()
+    {
+        foreach (GameObject go in Engine.All())
+        {
+            if (go.GetComponent<GeneratePrefabLogic>() != null) go.GetComponent<GeneratePrefabLogic>().enabled = false;
+            if (go.GetComponent<GenerateLiuXingYu>() != null) go.GetComponent<GenerateLiuXingYu>().enabled = false;
+        }
+    }
+
+    /// <summary>Puts a spawner's prefab on the road relative to the player's car.</summary>
+    protected static GameObject Place(string spawner, float ahead, float side, int prefab = 0)
+    {
+        GeneratePrefabLogic from = Engine.All().First(g => g.name == "Spawner." + spawner).GetComponent<GeneratePrefabLogic>();
+        Vector3 at = GlobalGameData.CurrentCarObject.transform.position + new Vector3(ahead, 0, side);
+        GameObject placed = (GameObject)UnityEngine.Object.Instantiate(from.PrefabObjs[prefab], at, Quaternion.identity);
+        CarEnemyControl enemy = placed.GetComponent<CarEnemyControl>();
+        if (enemy != null)
+        {
+            from.CarManager.EnemyCarList.Add(placed);
+            enemy.theEnemyManager = from.CarManager;
+        }
+        return placed;
+    }
+
+    /// <summary>Removes every car, road block and pickup from the road.</summary>
+    protected static void ClearRoad()
+    {
+        foreach (GameObject go in Engine.All())
+            if (go.GetComponent<CarEnemyControl>() != null || go.GetComponent<LuZhangControl>() != null || go.GetComponent<MoveTo>() != null)
+                UnityEngine.Object.Destroy(go);
+        Engine.Frame();
+    }
 }

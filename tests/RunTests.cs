@@ -1,0 +1,180 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class RunTests : GameTest
+{
+    [Fact]
+    public void G1_RunStartsWithTheStoredCarItsUpgradesAndItems()
+    {
+        PlayerPrefs.SetInt("LBJN_Unlocked", 1);
+        PlayerPrefs.SetInt("LBJN_Upgrade1", 3);
+        PlayerPrefs.SetInt("LBJN_Upgrade2", 2);
+        PlayerPrefs.SetInt("LBJN_Upgrade3", 3);
+        PlayerPrefs.SetInt("ItemOpenDashCount", 2);
+        PlayerPrefs.SetInt("IsGuidePass", 1);
+        PlayerPrefs.SetInt("UsingCar", (int)CarType.LBJN);
+        Load("Game");
+        CarControl car = GlobalGameData.CurrentCarObject;
+        Assert.Equal("LBJN", car.name);
+        Assert.False(car.gameObject.activeSelf);
+        Assert.Equal((5 + 1) * 50, car.HPMax);
+        Assert.Equal(3 * 70 + 50, car.MPMax);
+        Assert.Equal(2, car.theDashAdd);
+        Assert.True(GlobalGameData.HaveComboLine);
+        Assert.True(Shown("ComboLine"));
+        Assert.Equal("2", Text("DashButton.Count"));
+        Run(1.2f);
+        Assert.True(car.gameObject.activeSelf);
+        Assert.True(car.IsOpening);
+        Run(2);
+        Assert.False(car.IsOpening);
+        Assert.Equal(0f, car.transform.position.y);
+        Assert.Equal(-20f, Find("DashButton").transform.position.x, 1);
+        Run(5);
+        float behind = car.transform.position.x - Find("CameraFollow").transform.position.x;
+        Assert.InRange(behind, 0.5f, 3f);
+        Assert.False(Shown("DashButton"));
+        NoErrors();
+    }
+
+    [Fact]
+    public void G2_TiltSteersTouchBoostsAndTheRoadEdgeHurts()
+    {
+        CarControl car = StartRun(CarType.Car7);
+        Do("touch down");
+        Run(2);
+        Assert.True(car.IsBoosting);
+        Assert.True(car.Speed.x > 4);
+        Do("touch up");
+        Run(2);
+        Assert.True(car.Speed.x < 2);
+        Do("tilt 0.3");
+        Run(0.5f);
+        Assert.True(car.transform.position.z < -0.1f);
+        Run(2);
+        Assert.Equal(-car.MaxZ, car.transform.position.z, 3);
+        Assert.True(car.HP < car.HPMax);
+        Do("tilt 0");
+    }
+
+    [Fact]
+    public void G2_SpeedRisesEvery200WithATip()
+    {
+        CarControl car = StartRun(CarType.Car7);
+        float min = car.MinSpeedX;
+        car.transform.position += new Vector3(200, 0, 0);
+        Run(1);
+        Assert.True(GlobalGameData.CurrentRunDistance >= 200);
+        Assert.Equal(min + 0.5f, car.MinSpeedX);
+        Assert.True(Find("GameHUD.TipSpeedUp").renderer.material.color.a > 0.5f);
+        Run(2);
+        Assert.Equal(0f, Find("GameHUD.TipSpeedUp").renderer.material.color.a, 2);
+    }
+
+    static CarControl Skill(CarType type)
+    {
+        Do("touch up");
+        CarControl car = StartRun(type);
+        Do("slide up");
+        return car;
+    }
+
+    [Fact]
+    public void G3_SlideUpUsesEachCarsSkill()
+    {
+        CarControl car = Skill(CarType.Muscle);
+        Run(0.4f);
+        Assert.Equal(1, GlobalGameData.ThisTimeJumpTime);
+        Assert.True(car.transform.position.y > 0.2f);
+        Run(2);
+        Assert.Equal(0f, car.transform.position.y);
+
+        car = Skill(CarType.Fly);
+        Run(1);
+        Assert.True(car.transform.position.y > 0.2f);
+        Assert.True(car.MP < car.MPMax);
+        Assert.True(AudioManager.Instance.GetSound("PlayerFly").isPlaying);
+
+        car = Skill(CarType.Bat);
+        Run(1);
+        Assert.Equal(0.3f, car.CarShow.renderer.material.color.a, 2);
+        int hp = car.HP;
+        Place("Cars", 0.6f, 0);
+        Run(1);
+        Assert.Equal(hp, car.HP);
+
+        car = Skill(CarType.Tank);
+        Assert.Single(Engine.All(), g => g.name == "TankShell(Clone)");
+
+        car = Skill(CarType.Last);
+        Assert.Equal(2, Engine.All().Count(g => g.name == "Laser(Clone)"));
+        Assert.Equal(car.MPMax - 5, car.MP);
+        Run(1);
+        Send("Last", "OnPressFly");
+        Run(0.5f);
+        Assert.True(car.transform.position.y > 0.1f);
+        int mp = car.MP;
+        Send("Last", "OnPressExplode");
+        Assert.Equal(mp - 50, car.MP);
+        Assert.True(car.SkillExplode.activeSelf);
+        Run(2.5f);
+        Assert.False(car.SkillExplode.activeSelf);
+        NoErrors();
+    }
+
+    /// <summary>Steers into a car placed beside the player's: a side hit.</summary>
+    static void SideHit(string spawner = "Cars")
+    {
+        Place(spawner, 0.1f, 0.3f);
+        Do("tilt -0.3");
+        Run(0.5f);
+        Do("tilt 0.3");
+        Run(0.4f);
+        Do("tilt 0");
+        Run(0.6f);
+    }
+
+    [Fact]
+    public void G4_CollisionsHurtCountAndGiveItems()
+    {
+        CarControl car = StartRun(CarType.Car7);
+        Run(3);
+        SideHit();
+        Assert.Equal(car.HPMax, car.HP);
+        Assert.Equal(1, GlobalGameData.ThisTimeHitCarCount);
+        Assert.True(GlobalGameData.ThisTimeCoin > 0);
+        Assert.False(GlobalGameData.IsInNoHitState);
+
+        ClearRoad();
+        Do("touch down");
+        Place("Cars", 0.7f, 0);
+        Run(0.5f);
+        Assert.Equal(car.HPMax - car.ReduceHP_Car, car.HP);
+        ClearRoad();
+        Run(3);
+        Place("RoadBlocks", 0.7f, 0);
+        Run(0.5f);
+        Assert.Equal(1, GlobalGameData.ThisTimeHitLuZhangCount);
+        Assert.Equal(car.HPMax - car.ReduceHP_Car - 20, car.HP);
+        Assert.Contains(Engine.All(), g => g.name == "RoadBlockDown1(Clone)" || g.name == "RoadBlockDown2(Clone)");
+
+        Place("Pickups", 0.7f, 0, 2);
+        Run(0.5f);
+        Assert.Equal(car.HPMax, car.HP);
+        Place("Pickups", 0.7f, 0, 5);
+        Run(0.5f);
+        Assert.True(Shown("TipGetBox"));
+        Assert.Equal(1, Get<PackedSprite>("TipGetBox.Box").CurrentAnim);
+        Place("Pickups", 0.7f, 0, 3);
+        Run(0.5f);
+        Assert.True(car.HaveCoinCollectionTime > 0);
+        Place("Pickups", 0.7f, 0, 1);
+        Run(0.5f);
+        Assert.True(car.Speed.x >= car.DashingSpeed - 0.01f);
+        Place("Cars", 0.7f, 0);
+        Run(0.5f);
+        Assert.Equal(car.HPMax, car.HP);
+        NoErrors();
+    }
+}
