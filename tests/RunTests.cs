@@ -177,4 +177,108 @@ public class RunTests : GameTest
         Assert.Equal(car.HPMax, car.HP);
         NoErrors();
     }
+
+    [Fact]
+    public void G5_CoinsFlyInDoubledTheMagnetRobsCarsAndDistancePays()
+    {
+        GlobalGameData.IsHaveDoubleCoin = true;
+        PlayerPrefs.SetInt("MagnetUpgradeLevel", 3);
+        CarControl car = StartRun(CarType.Car7);
+        Run(3);
+        Assert.True(Find("DoubleCoinSign").renderer.enabled);
+        Assert.Equal(25f, car.HaveCoinCollectionTimeMax);
+        Place("Coins", 0.4f, 0);
+        Run(0.5f);
+        Assert.Equal(2, GlobalGameData.ThisTimeCoin);
+        Place("Pickups", 0.4f, 0, 3);
+        Run(0.5f);
+        Place("Cars", 0.3f, 0.35f);
+        Run(2);
+        Assert.InRange(GlobalGameData.ThisTimeCoin, 2 + 2 * 3, 2 + 2 * 5);
+        int coins = GlobalGameData.ThisTimeCoin;
+        car.transform.position += new Vector3(20, 0, 0);
+        Run(0.5f);
+        Assert.Equal(coins, GlobalGameData.ThisTimeCoin);
+        Run(1);
+        Assert.Equal(coins + 200, GlobalGameData.ThisTimeCoin);
+    }
+
+    [Fact]
+    public void G6_CombosCountTimeOutAndKeepTheBest()
+    {
+        PlayerPrefs.SetInt("ItemOpenDashCount", 1);
+        CarControl car = StartRun(CarType.Car7);
+        Send("GameUI", "OnUseDash");
+        for (int i = 0; i < 3; i++) Place("Cars", 1.5f + i, 0);
+        Run(1);
+        Assert.Equal("3", Text("ComboCount"));
+        Assert.Equal(3, GlobalGameData.ThisTimeHitCarCount);
+        Assert.Equal(0, GlobalGameData.ThisTimeCombo);
+        Run(5.5f);
+        Assert.Equal(3, GlobalGameData.ThisTimeCombo);
+        Assert.Equal(0, PlayerPrefs.GetInt("ItemOpenDashCount"));
+    }
+
+    [Fact]
+    public void G7_SpawnersFollowTheGamingStateAndHazardsCome()
+    {
+        PlayerPrefs.SetInt("UsingCar", (int)CarType.Tank);
+        Load("Game");
+        Run(3);
+        CarControl car = GlobalGameData.CurrentCarObject;
+        Assert.Equal(GamingState.YunShi, GlobalGameData.CurGamingState);
+        Do("touch down");
+        Run(6);
+        Assert.Equal(GamingState.Normal, GlobalGameData.CurGamingState);
+        Assert.Contains(Engine.All(), g => g.name == "Meteor.Burst(Clone)" || g.name == "BlueMeteor.Burst(Clone)");
+        Run(3);
+        Assert.NotEmpty(Get<EnemyManager>("EnemyManager").EnemyCarList);
+        Assert.DoesNotContain(Engine.All(), g => g.name == "RoadBlock(Clone)");
+        GlobalGameData.CurGamingState = GamingState.LuZhang;
+        Run(3);
+        Assert.Contains(Engine.All(), g => g.name == "RoadBlock(Clone)");
+        Do("touch up");
+
+        EmptyRoad();
+        ClearRoad();
+        Assert.False(car.IsDead);
+        GameObject ufo = Place("UFO", 1f, 0);
+        ufo.transform.position += new Vector3(0, 0.5f, 0);
+        Run(1);
+        Assert.Same(ufo, GlobalGameData.CurFeiDie);
+        Assert.True(car.transform.position.x > ufo.transform.position.x);
+        Do("touch down");
+        Run(6);
+        Assert.Null(GlobalGameData.CurFeiDie);
+        Assert.Equal(1, GlobalGameData.ThisTimeEscapeUFOCount);
+        Place("Pickups", 2f, 0);
+        Run(0.1f);
+        Assert.Contains(Engine.All(), g => g.name == "GasCar.Yellow(Clone)");
+        Assert.DoesNotContain(Engine.All(), g => g.name == "GasCar(Clone)");
+    }
+
+    [Fact]
+    public void G8_HudShowsCoinsDistanceBestMilestonesAndTheTaskBanner()
+    {
+        PlayerPrefs.SetFloat("BestRunDistance", 50);
+        PlayerPrefs.SetFloat("Sensitivity", 0.2f);
+        CarControl car = StartRun(CarType.Car7);
+        Assert.Equal("500", Text("BestDistance"));
+        Assert.InRange(int.Parse(Text("Distance")), GlobalGameData.CurrentRunDistance * 10 - 5, GlobalGameData.CurrentRunDistance * 10);
+        Assert.Equal(0.2f, GlobalGameData.Sensitivity);
+        Place("Coins", 0.4f, 0);
+        Run(0.5f);
+        Assert.Equal("1", Text("Coins"));
+        car.transform.position += new Vector3(100, 0, 0);
+        Run(5);
+        Assert.Equal(Text("Distance"), Text("BestDistance"));
+        Assert.Contains(Engine.All(), g => g.name == "Milestone0(Clone)");
+        Assert.Equal("Run 1000 meters in one game", Text("TaskBanner.DescSingle"));
+        Assert.True(Get<PackedSprite>("TaskBanner.Complete").renderer.enabled);
+        Do("key escape");
+        Run(0.5f);
+        Do("slider 0.8");
+        Assert.Equal(0.8f, PlayerPrefs.GetFloat("Sensitivity"));
+        Assert.Equal(0.8f, GlobalGameData.Sensitivity);
+    }
 }
