@@ -130,4 +130,28 @@ public abstract class GameTest
                 UnityEngine.Object.Destroy(go);
         Engine.Frame();
     }
+
+    /// <summary>A player past both tutorials opens the store from the title.</summary>
+    protected static StoreMenuControl OpenStore(int coins = 0, int gold = 0, bool dailyBoxTaken = true)
+    {
+        PlayerPrefs.SetInt("IsGuidePass", 1);
+        PlayerPrefs.SetInt("StoreGuideOver", 1);
+        PlayerPrefs.SetInt("TotalCoin", coins);
+        PlayerPrefs.SetInt("TotalGoldCoin", gold);
+        if (dailyBoxTaken) PlayerPrefs.SetInt("LastOpenDay", DateTime.Now.DayOfYear);
+        Load("Store");
+        Run(3);
+        Send("TitleUI", "OnTitleStore");
+        Run(2);
+        return Get<StoreMenuControl>("StoreMenu");
+    }
+
+    protected static void TurnPages(int count)
+    {
+        for (int i = 0; i < count; i++)
+        {
+            Send("StoreMenu", "OnPageLeft");
+            Run(0.6f);
+        }
+    }
 }

@@ -6,30 +6,6 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-    /// <summary>A player past both tutorials opens the store from the title.</summary>
-    static StoreMenuControl OpenStore(int coins = 0, int gold = 0, bool dailyBoxTaken = true)
-    {
-        PlayerPrefs.SetInt("IsGuidePass", 1);
-        PlayerPrefs.SetInt("StoreGuideOver", 1);
-        PlayerPrefs.SetInt("TotalCoin", coins);
-        PlayerPrefs.SetInt("TotalGoldCoin", gold);
-        if (dailyBoxTaken) PlayerPrefs.SetInt("LastOpenDay", DateTime.Now.DayOfYear);
-        Load("Store");
-        Run(3);
-        Send("TitleUI", "OnTitleStore");
-        Run(2);
-        return Get<StoreMenuControl>("StoreMenu");
-    }
-
-    static void TurnPages(int count)
-    {
-        for (int i = 0; i < count; i++)
-        {
-            Send("StoreMenu", "OnPageLeft");
-            Run(0.6f);
-        }
-    }
-
     [Fact]
     public void S1_StoreOpensWithTheCurrenciesLockedUntilTheSlideEnds()
     {
