@@ -117,8 +117,7 @@ public static class Program
                     Console.WriteLine("  " + text.name + ": " + text.Text);
                 Console.WriteLine("  on screen: " + string.Join(", ", Scenes.Panels.Where(p => p != null && p.activeInHierarchy).Select(p => p.name)));
                 CarControl car = GlobalGameData.CurrentCarObject;
-                if (Engine.LoadedScene == "Game" && car != null)
-                    Console.WriteLine("  bars: HP " + car.HP + "/" + car.HPMax + (car.IsHaveMP ? ", MP " + car.MP + "/" + car.MPMax : string.Empty));
+                if (Engine.LoadedScene == "Game" && car != null) Road(car);
                 foreach (KeyValuePair<Texture, Rect> draw in GUI.Drawn)
                     Console.WriteLine("  gui " + draw.Key.name + " " + draw.Value);
                 return true;
@@ -127,6 +126,23 @@ public static class Program
         }
         Console.WriteLine("(commands: wait S, send OBJECT METHOD [ARG], touch down|up, slide up, swipe left|right, tilt X, key escape, slider V, show, quit)");
         return true;
+    }
+
+    /// <summary>The run as the screen shows it: the bars, the car, and what is on the road near it.</summary>
+    static void Road(CarControl car)
+    {
+        Vector3 at = car.transform.position;
+        Console.WriteLine("  bars: HP " + car.HP + "/" + car.HPMax + (car.IsHaveMP ? ", MP " + car.MP + "/" + car.MPMax : string.Empty));
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  car {0}: side {1:0.00}, height {2:0.00}, speed {3:0.0}{4}",
+            car.name, at.z, at.y, car.Speed.x, car.IsDead ? ", wrecked" : string.Empty));
+        foreach (BoxCollider box in Live<BoxCollider>())
+        {
+            float ahead = box.transform.position.x - at.x;
+            string tag = box.gameObject.tag;
+            if (ahead < -1 || ahead > 12 || tag == "Untagged" || tag == "Player" || tag == "Bullet" || tag == "Laser") continue;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  road: {0} {1:+0.0;-0.0} ahead, side {2:0.00}{3}",
+                tag, ahead, box.transform.position.z, box.transform.position.y > 0.2f ? string.Format(CultureInfo.InvariantCulture, ", up {0:0.0}", box.transform.position.y) : string.Empty));
+        }
     }
 
     /// <summary>The texts on screen: active, and drawn (renderer on).</summary>

@@ -333,6 +333,7 @@ public static class Scenes
         int[] goldPrices = { 200, 300, 500, 1000 };
         UpgradeItemLogic upgrade = Script<UpgradeItemLogic>("Upgrade." + car, page);
         upgrade.UpgradeCarType = car;
+        upgrade.UpgradeCarName = GlobalGameData.GetCarName(car);
         upgrade.TotalCoinText = totalCoin;
         upgrade.TotalGoldCoinText = totalGold;
         upgrade.IsGold = (int)car >= silverPrices.Length;
@@ -508,7 +509,8 @@ public static class Scenes
             car.IsNeedShowDragHint = type == CarType.Muscle || type == CarType.Fly || type == CarType.Bat || type == CarType.Tank || type == CarType.Last;
             car.baseGamingState = type == CarType.Fly ? GamingState.Guide_Fly : type == CarType.Tank ? GamingState.Guide_Tank : GamingState.Guide_Tilt;
             int hints = type == CarType.Car7 ? 7 : type == CarType.Fly || type == CarType.Tank ? 3 : 0;
-            car.Hints = Enumerable.Range(0, hints).Select(h => Panel(Obj(CarNames[i] + ".Hint" + h, hud.transform, false))).ToArray();
+            car.Hints = Enumerable.Range(0, hints).Select(h =>
+                Panel(Obj("Hint." + ((GamingState)((int)car.baseGamingState + h)).ToString().Replace("Guide_", string.Empty), hud.transform, false))).ToArray();
             car.HPBar = hp; car.HPBarBG = hpBg; car.MPBar = mp; car.MPBarBG = mpBg; car.MPBarFlag = mpFlag; car.MPObject = ui.MPObject;
             car.TipGetBox = tipBox; car.TipGetBoxBox = tipBoxBox; car.GuideDrag = guideDrag; car.GuideDragHand = guideHand;
             car.BlackMask = blackMask; car.EndMenu = end.gameObject; car.theEnemyManager = enemies;

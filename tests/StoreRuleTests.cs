@@ -140,7 +140,13 @@ public class StoreRuleTests : GameTest
     [Fact]
     public void UpgradesNeedTheCarTheMoneyAndAFreeStar()
     {
-        OpenStore(100000, 3);
+        PlayerPrefs.SetInt("PiLi_Unlocked", 1);
+        PlayerPrefs.SetInt("UsingCar", 1);
+        OpenStore(100500, 3);
+        Send("Upgrade.PiLi", "DoUpgrade2");
+        Assert.Equal(2, PlayerPrefs.GetInt("PiLi_Upgrade2"));
+        Send("StoreMenu", "OnPageRight");
+        Run(1);
         Send("Upgrade.Car7", "DoUpgrade1");
         Assert.Equal(1, PlayerPrefs.GetInt("Car7_Upgrade1", 1));
         Assert.True(Get<CoinTextChange>("TotalGoldCoinText").animation.isPlaying);

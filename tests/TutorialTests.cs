@@ -37,7 +37,7 @@ public class TutorialTests : GameTest
         Assert.Equal(GamingState.Guide_Tilt, GlobalGameData.CurGamingState);
         Run(5);
         Assert.Equal(GamingState.Guide_Speed, GlobalGameData.CurGamingState);
-        Assert.True(Shown("Car7.Hint1"));
+        Assert.True(Shown("Hint.Speed"));
         Do("touch down");
         Run(3);
         Do("touch up");
