@@ -484,7 +484,7 @@ namespace UnityEngine
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 
         /// <summary>The script's method of that name, on its class or a base, at any access level.</summary>
-        internal static MethodInfo Method(Type type, string name)
+        internal static MethodInfo ScriptMethod(Type type, string name)
         {
             string key = type.FullName + "." + name;
             if (methods.TryGetValue(key, out MethodInfo found)) return found;
@@ -498,7 +498,7 @@ namespace UnityEngine
         /// <summary>Calls the script's method of that name if it has one; false when it has none.</summary>
         internal bool Call(string name, object value = null)
         {
-            MethodInfo m = Method(GetType(), name);
+            MethodInfo m = ScriptMethod(GetType(), name);
             if (m == null) return false;
             ParameterInfo[] ps = m.GetParameters();
             object[] args = null;
@@ -775,7 +775,7 @@ namespace UnityEngine
             foreach (GameObject target in new[] { owner, body != null ? body.gameObject : owner }.Distinct())
                 foreach (MonoBehaviour mb in target.components.OfType<MonoBehaviour>().ToList())
                 {
-                    MethodInfo m = MonoBehaviour.Method(mb.GetType(), "OnCollisionEnter");
+                    MethodInfo m = MonoBehaviour.ScriptMethod(mb.GetType(), "OnCollisionEnter");
                     if (m != null) Engine.Guard(() => m.Invoke(mb, m.GetParameters().Length == 1 ? new object[] { collision } : null));
                 }
         }
