@@ -154,4 +154,16 @@ public abstract class GameTest
             Run(0.6f);
         }
     }
+
+    /// <summary>Steers into a car placed beside the player's: a side hit.</summary>
+    protected static void SideHit(string spawner = "Cars")
+    {
+        Place(spawner, 0.1f, 0.3f);
+        Do("tilt -0.3");
+        Run(0.5f);
+        Do("tilt 0.3");
+        Run(0.4f);
+        Do("tilt 0");
+        Run(0.6f);
+    }
 }

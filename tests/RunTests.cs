@@ -123,18 +123,6 @@ public class RunTests : GameTest
         NoErrors();
     }
 
-    /// <summary>Steers into a car placed beside the player's: a side hit.</summary>
-    static void SideHit(string spawner = "Cars")
-    {
-        Place(spawner, 0.1f, 0.3f);
-        Do("tilt -0.3");
-        Run(0.5f);
-        Do("tilt 0.3");
-        Run(0.4f);
-        Do("tilt 0");
-        Run(0.6f);
-    }
-
     [Fact]
     public void G4_CollisionsHurtCountAndGiveItems()
     {

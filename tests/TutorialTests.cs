@@ -15,17 +15,6 @@ public class TutorialTests : GameTest
         Assert.Equal(car, GlobalGameData.CurrentCarType);
     }
 
-    static void SideHit()
-    {
-        Place("Guide_Combo", 0.1f, 0.3f);
-        Do("tilt -0.3");
-        Run(0.5f);
-        Do("tilt 0.3");
-        Run(0.4f);
-        Do("tilt 0");
-        Run(0.6f);
-    }
-
     [Fact]
     public void G13_TutorialRunsThroughItsStagesToTheGuideOverDialog()
     {
@@ -53,10 +42,10 @@ public class TutorialTests : GameTest
         Assert.Equal(Car.HPMax, Car.HP);
         ClearRoad();
         Run(2);
-        SideHit();
+        SideHit("Guide_Combo");
         Assert.Equal(GamingState.Guide_Combo, GlobalGameData.CurGamingState);
-        SideHit();
-        SideHit();
+        SideHit("Guide_Combo");
+        SideHit("Guide_Combo");
         Assert.Equal(GamingState.Guide_ComboOver, GlobalGameData.CurGamingState);
         Run(3);
         Assert.Equal(GamingState.Guide_BigCar, GlobalGameData.CurGamingState);
