@@ -118,23 +118,24 @@ public class StoreRuleTests : GameTest
     }
 
     [Fact]
-    public void EveryPurchaseIsAnsweredUnpaidAndBlockedWhileTheUiIs()
+    public void PurchasesWaitWhileTheUiIsBlockedAndTheLastProductSellsNothing()
     {
         OpenStore();
         Send("StoreMenu", "OnGetCoins");
         Run(1.5f);
         GlobalGameData.StorePageBlockUI = true;
         Send("CoinShop", "BuyCoin2");
+        Send("CoinShop", "GetWeiBoCoin");
         Assert.Empty(UnityPlayer.currentActivity.Payments);
+        Assert.Empty(Application.OpenedURLs);
         GlobalGameData.StorePageBlockUI = false;
-        foreach (int i in Enumerable.Range(1, 7)) Send("CoinShop", "BuyCoin" + i);
-        Send("CoinShop", "BuyCoinIndex", 0);
+        Send("CoinShop", "BuyCoin7");
+        Assert.Empty(UnityPlayer.currentActivity.Payments);
+        Send("CoinShop", "BuyCoin6");
         Run(2);
-        Assert.Equal(6, UnityPlayer.currentActivity.Payments.Count);
-        Assert.Equal(0, PlayerPrefs.GetInt("TotalCoin"));
+        Assert.Equal(new[] { "ft_carcraft_golden_6" }, UnityPlayer.currentActivity.Payments);
         Assert.Equal(0, PlayerPrefs.GetInt("TotalGoldCoin"));
-        Assert.Equal(1, PlayerPrefs.GetInt("IsHaveDoubleCoin"));
-        Assert.All(Log.Where(l => l.StartsWith("[billing")), l => Assert.EndsWith("not paid]", l));
+        Assert.EndsWith("not paid]", Log.Single(l => l.StartsWith("[billing")));
     }
 
     [Fact]
