@@ -37,7 +37,9 @@ public static class Program
             line = line.Trim();
             if (line.Length == 0 || line.StartsWith("#")) continue;
             Console.WriteLine("> " + line);
-            bool go = Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+            bool go = true;
+            try { go = Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { Console.WriteLine("(" + e.Message + ")"); }
             EndCommand();
             if (!go) break;
         }

@@ -22,7 +22,8 @@ public abstract class GameTest
         foreach (Assembly assembly in new[] { typeof(Engine).Assembly, typeof(GlobalGameData).Assembly, typeof(Scenes).Assembly })
             foreach (Type type in assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
             {
-                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                try { System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle); }
+                catch (TypeInitializationException) { continue; }
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     if (!f.IsLiteral && !f.IsInitOnly) values.Add(new KeyValuePair<FieldInfo, object>(f, f.GetValue(null)));
             }
