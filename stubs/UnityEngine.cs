@@ -100,7 +100,6 @@ namespace UnityEngine
             Time.deltaTime = FrameTime * Time.timeScale;
             Time.unscaledDeltaTime = FrameTime;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
             Input.BeginFrame();
             foreach (MonoBehaviour mb in LiveScripts())
                 if (!mb.started && mb.isOn) { mb.started = true; Guard(() => mb.Call("Start")); }
@@ -813,9 +812,9 @@ namespace UnityEngine
 
     public struct Matrix4x4
     {
-        public float m00, m11, m22;
-        public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1 }; } }
-        public static Matrix4x4 Scale(Vector3 v) { return new Matrix4x4 { m00 = v.x, m11 = v.y, m22 = v.z }; }
+        public float m00, m11;
+        public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1 }; } }
+        public static Matrix4x4 Scale(Vector3 v) { return new Matrix4x4 { m00 = v.x, m11 = v.y }; }
     }
 
     /// <summary>Immediate-mode drawing: each frame's draws are recorded in screen pixels, top-left origin.</summary>
@@ -843,7 +842,6 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float x, float y) : this(x, y, 0) { }
         public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
         public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
@@ -915,7 +913,6 @@ namespace UnityEngine
     {
         public static float deltaTime, unscaledDeltaTime, time;
         public static float timeScale = 1f;
-        public static int frameCount;
     }
 
     public enum KeyCode { None = 0, Escape = 27 }

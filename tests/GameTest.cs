@@ -111,7 +111,7 @@ public abstract class GameTest
     /// <summary>Puts a spawner's prefab on the road relative to the player's car.</summary>
     protected static GameObject Place(string spawner, float ahead, float side, int prefab = 0)
     {
-        GeneratePrefabLogic from = Engine.All().First(g => g.name == "Spawner." + spawner).GetComponent<GeneratePrefabLogic>();
+        GeneratePrefabLogic from = Spawner(spawner).GetComponent<GeneratePrefabLogic>();
         Vector3 at = GlobalGameData.CurrentCarObject.transform.position + new Vector3(ahead, 0, side);
         GameObject placed = (GameObject)UnityEngine.Object.Instantiate(from.PrefabObjs[prefab], at, Quaternion.identity);
         CarEnemyControl enemy = placed.GetComponent<CarEnemyControl>();
