@@ -293,10 +293,10 @@ public static class Scenes
         coins.CoinPrices = new[] { "$2.99", "$1.99", "$4.99", "$9.99", "$2.99", "$7.99", "$19.99", "$19.99" };
         coins.AddCoinCount = new[] { 0, 30000, 100000, 300000, 0, 0, 0, 300000 };
         coins.AddGoldCoinCount = new[] { 0, 0, 0, 0, 500, 2000, 3000, 3000 };
-        coins.JFQDesc = Panel(Obj("CoinShop.JFQDesc", coins.transform, false));
-        coins.JFQAddCoin = Panel(Obj("CoinShop.JFQAddCoin", coins.transform, false));
+        coins.JFQDesc = Panel(Obj("CoinShop.JFQDesc", null, false));
+        coins.JFQAddCoin = Panel(Obj("CoinShop.JFQAddCoin", null, false));
         coins.JFQAddCoinCount = Script<SpriteText>("CoinShop.JFQAddCoinCount", coins.JFQAddCoin.transform, false);
-        coins.PleaseWaitDialog = Panel(Obj("CoinShop.PleaseWait", coins.transform, false));
+        coins.PleaseWaitDialog = Panel(Obj("CoinShop.PleaseWait", null, false));
         Fill(coins, null, "CoinTexts", 8);
 
         TitleUIControl title = Script<TitleUIControl>("TitleUI");

@@ -94,6 +94,7 @@ public class StoreTests : GameTest
         Send("StoreMenu", "OnGetCoins");
         Run(1.5f);
         Assert.Equal(PageState.Page_GetCoins, store.CurState);
+        Assert.DoesNotContain(new[] { "CoinShop.JFQDesc", "CoinShop.JFQAddCoin", "CoinShop.PleaseWait" }, Shown);
         Assert.Contains("OpenShop {}", Apsalar.Events);
         Send("StoreMenu", "OnBack");
         Run(1.5f);
