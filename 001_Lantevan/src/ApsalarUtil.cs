@@ -28,7 +28,7 @@ public static class ApsalarUtil
             {
                 for (int i = 1; i < args.Length; i = i + 2)
                 {
-                    parameters0.Call<AndroidJavaObject>("put", args[i].ToString(), args[i + 1]);
+                    parameters0.Call<AndroidJavaObject>("put", args[i].ToString(), args[i + 1]).Dispose();
                 }
                 jc.CallStatic("eventJSON", args[0], parameters0);
             }
