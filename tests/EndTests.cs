@@ -34,6 +34,7 @@ public class EndTests : GameTest
         Send("GameUI", "OnRestart");
         Engine.Frame();
         Assert.True(before == null);
+        Assert.Equal(1f, AudioListener.volume);
         Assert.Equal("Game", Engine.LoadedScene);
         Run(3);
         Send("GameUI", "OnPause");
@@ -64,7 +65,9 @@ public class EndTests : GameTest
         Assert.Equal("1", Text("ReviveDialog.Count"));
         Assert.Equal(0f, Time.timeScale);
         Send("GameUI", "OnUseRecover");
-        Run(3);
+        Run(1);
+        Assert.True(car.IsOpening);
+        Run(4);
         Assert.False(car.IsDead);
         Assert.Equal(car.HPMax, car.HP);
         Assert.True(GlobalGameData.IsUsedFuHuo);

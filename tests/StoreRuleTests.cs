@@ -115,6 +115,10 @@ public class StoreRuleTests : GameTest
         OpenStore(0, 0, dailyBoxTaken: false);
         Run(1);
         Assert.False(Shown("DayReward"));
+        PlayerPrefs.SetInt("LastOpenDay", DateTime.Now.DayOfYear + 1);
+        OpenStore(0, 0, dailyBoxTaken: false);
+        Run(1);
+        Assert.True(Shown("DayReward"));
     }
 
     [Fact]

@@ -42,6 +42,7 @@ public class CarControl : MonoBehaviour
     private Rigidbody mRigidBody;
 
     private float MinSpeedXOrig;
+    private float OpenTimeOrig;
 
     public bool IsDead = false;
 
@@ -286,6 +287,7 @@ public class CarControl : MonoBehaviour
         }
 
         MinSpeedXOrig = MinSpeedX;
+        OpenTimeOrig = OpenTime;
 
         if (PiliCheRun != null)
         {
@@ -1403,7 +1405,7 @@ public class CarControl : MonoBehaviour
             UpdateSpeed(spinForce, isBoosting, isJustPressBoost);
             if (CarShadow != null)
             {
-                CarShadow.localPosition = new Vector3(CarShadow.localPosition.x, -CarShadow.position.y, CarShadow.localPosition.z);
+                CarShadow.localPosition = new Vector3(CarShadow.localPosition.x, -transform.position.y, CarShadow.localPosition.z);
                 CarShadow.localScale = new Vector3(1 - transform.position.y / 2, 1 - transform.position.y / 2, 1 - transform.position.y / 2);
                 if (GlobalGameData.CurrentCarType == CarType.PiLi)
                 {
@@ -1766,6 +1768,8 @@ public class CarControl : MonoBehaviour
         carCrashAnim.SetActiveRecursively(false);
 
         IsOpening = true;
+        OpenTime = OpenTimeOrig;
+        RoadPlane.SetActiveRecursively(true);
 
         transform.position = new Vector3(Camfollow.transform.position.x, 2, 0);
         rigidbody.isKinematic = false;

@@ -138,7 +138,7 @@ public class ComboLineControl : MonoBehaviour {
 				
 				iTween.ColorTo(ChangeMat, iTween.Hash("r",ChangeColors[Mathf.Min(round,ChangeColors.Length-1)].r,"g",ChangeColors[Mathf.Min(round,ChangeColors.Length-1)].g,"b",ChangeColors[Mathf.Min(round,ChangeColors.Length-1)].b,"time",0.2f));
 				
-				ChangeMat.renderer.material.mainTextureOffset = new Vector2(TargetOffsetX,Base0);
+				ChangeMat.renderer.material.mainTextureOffset = new Vector2(TargetOffsetX,0);
 				
 			}
 		}

@@ -54,6 +54,7 @@ public class EndMenuControl : MonoBehaviour
 	{
 		iTween.MoveTo(PromptRateDlg, iTween.Hash("y", -200, "time", 1, "oncomplete", "OnRateHide", "oncompletetarget", this.gameObject));
 		GlobalGameData.IsToShowPromptRating = false;
+		GlobalGameData.DeadTime --;
 		OnEnable();
 	}
 	
@@ -76,7 +77,7 @@ public class EndMenuControl : MonoBehaviour
 			return;
 		}
 
-		if(!GlobalGameData.IsEnglishVersion)
+		if(!GlobalGameData.IsEnglishVersion && !isShowingMoreGame)
 		{
 			if(GlobalGameData.DeadTime == 3 || GlobalGameData.DeadTime == 8 || GlobalGameData.DeadTime == 15)
 			{
@@ -456,9 +457,10 @@ public class EndMenuControl : MonoBehaviour
 	void OnMoreGameDlgHide()
 	{
 		MoreGameDlg.SetActiveRecursively(false);
-		isShowingMoreGame = false;
+		GlobalGameData.DeadTime --;
 		
 		OnEnable();
+		isShowingMoreGame = false;
 		
 	}
 }

@@ -348,6 +348,9 @@ public class GameUIManager : MonoBehaviour {
 		TaskMan.RefreshAllGameRun(true);
 		
 		Time.timeScale = 1f;
+		if (GlobalGameData.IsAudioOn == 1 || GlobalGameData.IsMuteAudioBG == 0) {
+			AudioListener.volume = 1f;
+		}
 		Application.LoadLevel("Game");
 	}
 	
@@ -356,8 +359,8 @@ public class GameUIManager : MonoBehaviour {
 			return;
 		}
 		GlobalGameData.CurrentCarObject.SetOpenDash(2000f);
-		iTween.MoveTo(DashCount.gameObject, iTween.Hash("x", -150, "time", 1, "oncomplete", "OnDashCountHidden", "oncompltetetarget", gameObject));
-		iTween.MoveTo(MegaDashCount.gameObject, iTween.Hash("x", 150, "time", 1, "oncomplete", "OnMegaDashCountHidden", "oncompltetetarget", gameObject));
+		iTween.MoveTo(DashCount.gameObject, iTween.Hash("x", -150, "time", 1, "oncomplete", "OnDashCountHidden", "oncompletetarget", gameObject));
+		iTween.MoveTo(MegaDashCount.gameObject, iTween.Hash("x", 150, "time", 1, "oncomplete", "OnMegaDashCountHidden", "oncompletetarget", gameObject));
 		
 		GlobalGameData.ItemOpenDashCount--;
 		PlayerPrefs.SetInt("ItemOpenDashCount", GlobalGameData.ItemOpenDashCount);
@@ -368,8 +371,8 @@ public class GameUIManager : MonoBehaviour {
 			return;
 		}
 		GlobalGameData.CurrentCarObject.SetOpenDash(5000f);
-		iTween.MoveTo(DashCount.gameObject, iTween.Hash("x", -150, "time", 1, "oncomplete", "OnDashCountHidden", "oncompltetetarget", gameObject));
-		iTween.MoveTo(MegaDashCount.gameObject, iTween.Hash("x", 150, "time", 1, "oncomplete", "OnMegaDashCountHidden", "oncompltetetarget", gameObject));
+		iTween.MoveTo(DashCount.gameObject, iTween.Hash("x", -150, "time", 1, "oncomplete", "OnDashCountHidden", "oncompletetarget", gameObject));
+		iTween.MoveTo(MegaDashCount.gameObject, iTween.Hash("x", 150, "time", 1, "oncomplete", "OnMegaDashCountHidden", "oncompletetarget", gameObject));
 		
 		GlobalGameData.ItemMegaOpenDashCount--;
 		PlayerPrefs.SetInt("ItemMegaOpenDashCount", GlobalGameData.ItemMegaOpenDashCount);

@@ -35,7 +35,7 @@ public class GoldControl : MonoBehaviour {
 			isMovingUp = true;
 			if (isLocalUp) {
 				iTween.MoveTo(this.gameObject, iTween.Hash
-			              ("y", transform.position.y + 0.2f, "time", 0.2f, "islocal", true, "oncomplete", "OnMoveUp", "oncompletetarget", this.gameObject));
+			              ("y", transform.localPosition.y + 0.2f, "time", 0.2f, "islocal", true, "oncomplete", "OnMoveUp", "oncompletetarget", this.gameObject));
 			} else {
 				iTween.MoveTo(this.gameObject, iTween.Hash
 			              ("y", transform.position.y + 0.5f, "time", 0.5f, "oncomplete", "OnMoveUp", "oncompletetarget", this.gameObject));

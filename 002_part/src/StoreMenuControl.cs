@@ -182,10 +182,10 @@ public class StoreMenuControl : MonoBehaviour {
 		// date.
 		int IsLastDay = ENDTIME.DayOfYear - CurDay;
 		
-		// LastOpenDay stores the last day of year handled, and the reward needs a later one. It is
+		// LastOpenDay stores the last day of year handled, and the reward needs another one. It is
 		// skipped during the tutorial. The mask and banner start at 2.5 s and the box opens 0.2 s
 		// later.
-		if(CurDay > PlayerPrefs.GetInt("LastOpenDay", 0) && !GlobalGameData.IsStoreInGuide) {
+		if(CurDay != PlayerPrefs.GetInt("LastOpenDay", 0) && !GlobalGameData.IsStoreInGuide) {
 			if(IsLastDay == 0) {
 				// On the special day, the gold boxes and the LastOpenDay write happen only while
 				// the gift flag is not 1.

@@ -595,6 +595,7 @@ public class TaskManager : MonoBehaviour {
     {
         PlayerPrefs.SetInt("CurTask" + (posIndex+1).ToString(), taskIndex);
         PlayerPrefs.SetInt("CurTaskState" + (posIndex + 1).ToString(), 0);
+        CurTaskStateIndexes[posIndex] = 0;
 
 
         if (taskIndex >= AllTaskInfo.AllTasks.GetLength(0))
@@ -639,7 +640,7 @@ public class TaskManager : MonoBehaviour {
                 ClearAll.transform.localScale = new Vector3(1, 1, 1);
 
                 PackedSprite animator = ClearAll.GetComponent<PackedSprite>();
-                animator.DoAnim(Random.Range(0, 1));
+                animator.DoAnim(Random.Range(0, 2));
             }
         }
         else
@@ -647,33 +648,39 @@ public class TaskManager : MonoBehaviour {
             if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameRun)
             {
                 PlayerPrefs.SetInt("AllGameRun", 0);
+                AllGameRun = 0;
                 isRecordAllGameRun = true;
             }
             else if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameBoostRun)
             {
                 PlayerPrefs.SetInt("AllGameBoostRun", 0);
+                AllGameBoostRun = 0;
                 isRecordAllGameBoostRun = true;
             }
             else if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameHitCar)
             {
                 
                 PlayerPrefs.SetInt("AllGameHitCar", 0);
+                AllGameHitCar = 0;
                 isRecordAllGameHitCar = true;
             }
 
             else if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameHitByYunShi)
             {
                 PlayerPrefs.SetInt("AllGameHitByYunShi", 0);
+                AllGameHitByYunShi = 0;
                 isRecordAllGameHitByYunShi = true;
             }
             else if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameHitJingChe)
             {
                 PlayerPrefs.SetInt("AllGameHitJingChe", 0);
+                AllGameHitJingChe = 0;
                 isRecordAllGameHitJingChe = true;
             }
             else if ((int)AllTaskInfo.AllTasks[taskIndex, 4] == (int)eTaskType.AllGameHitLuZhang)
             {
                 PlayerPrefs.SetInt("AllGameHitLuZhang", 0);
+                AllGameHitLuZhang = 0;
                 isRecordAllGameHitLuZhang = true;
             }
 

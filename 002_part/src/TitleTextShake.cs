@@ -32,6 +32,7 @@ public class TitleTextShake : MonoBehaviour {
     public void StopShake()
     {
         iTween.Stop(gameObject);
+        transform.position = origPos;
     }
 	// Update is called once per frame
 	void Update () {
