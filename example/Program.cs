@@ -1,4 +1,4 @@
-// Example: a game script calling the publisher's library (001_Lantevan), run on the stand-in engine.
+// Example: a game script calling the publisher's library (Lantevan), run on the stand-in engine.
 using System.Collections.Generic;
 using System.Linq;
 using Lantevan.Base;
