@@ -24,13 +24,13 @@ public static class ApsalarUtil
     {
         using (AndroidJavaClass jc = new AndroidJavaClass("com.apsalar.sdk.Apsalar"))
         {
-            using (AndroidJavaObject parameters0 = new AndroidJavaObject("org.json.JSONObject"))
+            using (AndroidJavaObject parameters = new AndroidJavaObject("org.json.JSONObject"))
             {
                 for (int i = 1; i < args.Length; i = i + 2)
                 {
-                    parameters0.Call<AndroidJavaObject>("put", args[i].ToString(), args[i + 1]).Dispose();
+                    parameters.Call<AndroidJavaObject>("put", args[i].ToString(), args[i + 1]).Dispose();
                 }
-                jc.CallStatic("eventJSON", args[0], parameters0);
+                jc.CallStatic("eventJSON", args[0], parameters);
             }
         }
     }

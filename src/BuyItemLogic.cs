@@ -89,16 +89,16 @@ public class BuyItemLogic : MonoBehaviour {
 		AudioManager.Instance.PlaySound("BuyItem");
 	}
 	
-	void AddOpenDash(int magnetCount)
+	void AddOpenDash(int dashCount)
 	{
-		GlobalGameData.ItemOpenDashCount += magnetCount;
+		GlobalGameData.ItemOpenDashCount += dashCount;
 		PlayerPrefs.SetInt("ItemOpenDashCount",GlobalGameData.ItemOpenDashCount);
 		AudioManager.Instance.PlaySound("BuyItem");
 	}
 	
-	void AddMegaOpenDash(int megaMagnetCount)
+	void AddMegaOpenDash(int megaDashCount)
 	{
-		GlobalGameData.ItemMegaOpenDashCount += megaMagnetCount;
+		GlobalGameData.ItemMegaOpenDashCount += megaDashCount;
 		PlayerPrefs.SetInt("ItemMegaOpenDashCount",GlobalGameData.ItemMegaOpenDashCount);
 		AudioManager.Instance.PlaySound("BuyItem");
 	}

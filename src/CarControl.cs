@@ -116,7 +116,7 @@ public class CarControl : MonoBehaviour
 
     public int AutoRecoverHP = 3;
     private float RecoverHPCDMax = 5;
-    private float FlyHight = 0.6f;
+    private float FlyHeight = 0.6f;
 
     private bool isRotating;
     private bool rotateSide;
@@ -153,7 +153,7 @@ public class CarControl : MonoBehaviour
     private float totalTime = 0;
     public GameObject CarShow;
     public GameObject BatCarShadow;
-    private bool isHidding = false;
+    private bool isHiding = false;
 
     public GameObject EndMenu;
     public GameObject Laser;
@@ -633,13 +633,13 @@ public class CarControl : MonoBehaviour
     private void OnShadowHide()
     {
         AudioManager.Instance.StopSound("CarInvRun");
-        isHidding = false;
+        isHiding = false;
         CarFollowShadow.SetActiveRecursively(false);
     }
 
     private void BatNotHide()
     {
-        if (isHidding)
+        if (isHiding)
         {
             iTween.ColorTo(CarShow, iTween.Hash("a", 1f, "time", 0.5f));
             BatCarShadow.SetActiveRecursively(true);
@@ -809,7 +809,7 @@ public class CarControl : MonoBehaviour
             UFODestroyCD -= Time.deltaTime;
         }
 
-        if (!isDashing && !isHidding)
+        if (!isDashing && !isHiding)
         {
             if (transform.position.z <= -MaxZ)
             {
@@ -844,9 +844,9 @@ public class CarControl : MonoBehaviour
             FireBulletTime += Time.deltaTime;
         }
 
-        if (ExpoldeCD > 0)
+        if (ExplodeCD > 0)
         {
-            ExpoldeCD -= Time.deltaTime;
+            ExplodeCD -= Time.deltaTime;
         }
 
         if (isJustPressBoost)
@@ -884,7 +884,7 @@ public class CarControl : MonoBehaviour
                         if (ReduceMP(2))
                         {
                             HideGuideDrag();
-                            isHidding = true;
+                            isHiding = true;
                             AudioManager.Instance.PlaySound("CarInvStart");
                             AudioManager.Instance.PlaySound("CarInvRun");
                             iTween.ColorTo(CarShow, iTween.Hash("a", 0.3f, "time", 0.5f));
@@ -940,7 +940,7 @@ public class CarControl : MonoBehaviour
 
             if (GlobalGameData.CurrentCarType == CarType.Bat)
             {
-                if (isHidding)
+                if (isHiding)
                 {
                     iTween.ColorTo(CarShow, iTween.Hash("a", 1f, "time", 0.5f));
                     BatCarShadow.SetActiveRecursively(true);
@@ -1041,9 +1041,9 @@ public class CarControl : MonoBehaviour
                 }
             }
 
-            if (transform.position.y < FlyHight)
+            if (transform.position.y < FlyHeight)
             {
-                Speed.y = (FlyHight - transform.position.y);
+                Speed.y = (FlyHeight - transform.position.y);
             }
             else
             {
@@ -1065,7 +1065,7 @@ public class CarControl : MonoBehaviour
             }
         }
 
-        if (isHidding)
+        if (isHiding)
         {
             ReduceMPCD += Time.deltaTime;
             if (ReduceMPCD >= 0.1f)
@@ -1734,7 +1734,7 @@ public class CarControl : MonoBehaviour
             return 0;
         }
 
-        if (isHidding)
+        if (isHiding)
         {
             return 0;
         }
@@ -2166,7 +2166,7 @@ public class CarControl : MonoBehaviour
                     return;
                 }
 
-                if (!isHidding)
+                if (!isHiding)
                 {
                     Vector3 dist = otherCollider.gameObject.transform.position - transform.position;
                     Speed.z -= dist.z * 4;
@@ -2548,15 +2548,15 @@ public class CarControl : MonoBehaviour
     public GameObject SkillExplode;
     public ParticleSystem SkillReady;
     public ParticleSystem SkillCast;
-    private float ExpoldeCD = 0;
+    private float ExplodeCD = 0;
 
     public void OnPressExplode()
     {
-        if(ExpoldeCD > 0)
+        if(ExplodeCD > 0)
         {
             return;
         }
-        ExpoldeCD = 5;
+        ExplodeCD = 5;
         if (!ReduceMP(50))
         {
             return;

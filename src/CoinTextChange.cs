@@ -10,7 +10,7 @@ public class CoinTextChange : MonoBehaviour {
 	
 	private bool isEffect;
 
-	private bool IsHideWnehDone;
+	private bool IsHideWhenDone;
 	private float HideTime;
 	public GameObject AddCoin;
 	public GameObject TotalCoin;
@@ -41,7 +41,7 @@ public class CoinTextChange : MonoBehaviour {
 			print("EndGetCoin");
 			AudioManager.Instance.StopSound("EndGetCoin");
 
-			if(IsHideWnehDone)
+			if(IsHideWhenDone)
 			{
 				Invoke("LaterHide",HideTime);
 			}
@@ -91,7 +91,7 @@ public class CoinTextChange : MonoBehaviour {
 
 	public void HideWhenDone(float time)
 	{
-		IsHideWnehDone = true;
+		IsHideWhenDone = true;
 		HideTime = time;
 	}
 

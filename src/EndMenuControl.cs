@@ -30,7 +30,7 @@ public class EndMenuControl : MonoBehaviour
 	private bool isShowingMoreGame = false;
 	
 	private int CurTaskIndex;
-	private int TaskRawardsCoin;
+	private int TaskRewardsCoin;
 	private int TaskBeforeCoin;
 	
 	void Start ()
@@ -152,7 +152,7 @@ public class EndMenuControl : MonoBehaviour
 	
 	void CheckTask()
 	{
-		TaskRawardsCoin = 0;
+		TaskRewardsCoin = 0;
 		
 		float time = TaskMan.CheckTask();
 		if(time > 0)
@@ -163,14 +163,14 @@ public class EndMenuControl : MonoBehaviour
 			iTween.ColorFrom(HideTaskMask, iTween.Hash("a", 0f));
 			iTween.ColorTo(HideTaskMask, iTween.Hash("a", 0.7f, "time", 0.3f));
 			
-			ThisTimeCoinText.GetComponent<SpriteText>().Text = TaskRawardsCoin.ToString();
+			ThisTimeCoinText.GetComponent<SpriteText>().Text = TaskRewardsCoin.ToString();
 			
 			TaskBeforeCoin = GlobalGameData.TotalCoin;
 			float showDelay = 0.5f + time;
 			Invoke("ShowTaskAddCoin", showDelay);
 			
-			float updaetDelay = 1.5f + time;
-			Invoke("UpdateTaskCoinText", updaetDelay);
+			float updateDelay = 1.5f + time;
+			Invoke("UpdateTaskCoinText", updateDelay);
 				
 			float buttonDelay = 0.5f + time;
 			Invoke("SetButtonReady", buttonDelay);
@@ -233,7 +233,7 @@ public class EndMenuControl : MonoBehaviour
 		
 		
 		
-		if(GlobalGameData.ThisTimeCoin > 0 || TaskRawardsCoin > 0)
+		if(GlobalGameData.ThisTimeCoin > 0 || TaskRewardsCoin > 0)
 		{
 			iTween.MoveTo(TotalCoinText.gameObject, iTween.Hash("y", 8, "islocal", true, "time", 0.5f));
 			iTween.MoveTo(AddCoin, iTween.Hash("x", 0, "islocal", true, "time", 0.5f));
@@ -248,10 +248,10 @@ public class EndMenuControl : MonoBehaviour
 			ThisTimeCoinText.SetUpCount(GlobalGameData.ThisTimeCoin, 0);
 			ThisTimeCoinText.HideWhenDone(0.2f);
 		}
-		else if(TaskRawardsCoin > 0)
+		else if(TaskRewardsCoin > 0)
 		{
-			TotalCoinText.SetUpCount(GlobalGameData.TotalCoin - TaskRawardsCoin, GlobalGameData.TotalCoin);
-			ThisTimeCoinText.SetUpCount(TaskRawardsCoin, 0);
+			TotalCoinText.SetUpCount(GlobalGameData.TotalCoin - TaskRewardsCoin, GlobalGameData.TotalCoin);
+			ThisTimeCoinText.SetUpCount(TaskRewardsCoin, 0);
 			ThisTimeCoinText.HideWhenDone(0.2f);
 		}
 	}

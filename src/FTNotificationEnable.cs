@@ -41,7 +41,7 @@ public class FTNotificationEnable:MonoBehaviour {
 		float x = transform.position.x;
 		float y = transform.position.y;
 		
-		Matrix4x4 savedGUIMaterix = GUI.matrix;
+		Matrix4x4 savedGUIMatrix = GUI.matrix;
 		GUI.matrix = Matrix4x4.Scale(new Vector3(ScreenUtil.rateX*scale,ScreenUtil.rateY*scale,1));
 
 		GUISupport.DrawTexture(background,x,y,1f);
@@ -60,7 +60,7 @@ public class FTNotificationEnable:MonoBehaviour {
 			
 		}
 		
-		GUI.matrix = savedGUIMaterix;
+		GUI.matrix = savedGUIMatrix;
 	}
 	
 	void Update()

@@ -40,7 +40,7 @@ public class GameUIManager : MonoBehaviour {
 	public GameObject CurCoinShow;
 	public GameObject CurCoinShowIcon;
 	
-	float CompletedeTaskMoveToX = -41f;
+	float CompletedTaskMoveToX = -41f;
 	
 	public GameObject PauseObj;
 	
@@ -78,7 +78,7 @@ public class GameUIManager : MonoBehaviour {
 		CurAddCoinDistance = AddCoinDistanceUnit;
 		
 		if (GlobalGameData.IsIpad()) {
-			CompletedeTaskMoveToX = CompletedeTaskMoveToX - 7.5f;
+			CompletedTaskMoveToX = CompletedTaskMoveToX - 7.5f;
 			HPObject.transform.Translate(Vector3.left * 7.5f);
 			MPObject.transform.Translate(Vector3.left * -7.5f);
 			LastCarSkillLeftBtn.transform.Translate(Vector3.left * 7.5f);
@@ -220,7 +220,7 @@ public class GameUIManager : MonoBehaviour {
 				CompleteTaskShow.UpdateTask(CompleteTask.Index);
 				CompleteTaskShow.ShowComplete();
 				iTween.MoveFrom(CompleteTaskShow.gameObject, iTween.Hash("x", -150));
-				iTween.MoveTo(CompleteTaskShow.gameObject, iTween.Hash("x", CompletedeTaskMoveToX, "time", 1));
+				iTween.MoveTo(CompleteTaskShow.gameObject, iTween.Hash("x", CompletedTaskMoveToX, "time", 1));
 				iTween.MoveTo(CompleteTaskShow.gameObject, iTween.Hash("x", -150, "time", 1, "delay", 2.5f));
 			}
 		}

@@ -50,9 +50,9 @@ public class GenerateLiuXingYu : MonoBehaviour {
 	void GenerateYunShi() {
 		YunShiCount --;
 		if (YunShiCount >= 0) {
-			Vector3 postion = new  Vector3(mainCamera.transform.position.x + Random.Range(0f, GenPositonXForward), 2f
+			Vector3 position = new  Vector3(mainCamera.transform.position.x + Random.Range(0f, GenPositonXForward), 2f
 				, Random.Range(GenPositonZMin, GenPositonZMax));
-			Instantiate(usePrefab, postion, usePrefab.transform.rotation);
+			Instantiate(usePrefab, position, usePrefab.transform.rotation);
 			Invoke("GenerateYunShi", Random.Range(0f, 0.1f));
 		}
 	}

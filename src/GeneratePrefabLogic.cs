@@ -156,7 +156,7 @@ public class GeneratePrefabLogic : MonoBehaviour {
 			// Any overshoot past the threshold is dropped rather than carried over.
 			mGenTime = 0f;
 
-			float pozZ = 0f;
+			float posZ = 0f;
 			
 			Vector3 pos;
 
@@ -179,16 +179,16 @@ public class GeneratePrefabLogic : MonoBehaviour {
 				obj.transform.position.y, obj.transform.position.z);
 			} else {
 				if (!IsGenPositionZFixed) {
-					pozZ = Random.Range(GenPositonZMin, GenPositonZMax);
+					posZ = Random.Range(GenPositonZMin, GenPositonZMax);
 
 					if (IsGenZConverse && Random.Range(0, 4) == 0) {
-						pozZ = -pozZ;
+						posZ = -posZ;
 					}
 				} else {
-					pozZ = GenPositionZArrow[Random.Range(0, GenPositionZArrow.Length)];
+					posZ = GenPositionZArrow[Random.Range(0, GenPositionZArrow.Length)];
 				}
 				pos = new Vector3(mainCamera.transform.position.x + Random.Range(GenPositonXForward, GenPositonXForwardMax), 
-				GenPositionY, pozZ);
+				GenPositionY, posZ);
 			}
 
 			GameObject newObj = Instantiate(obj, pos, obj.transform.rotation) as GameObject;

@@ -92,7 +92,7 @@ public static class GlobalGameData {
 	//大卡车
 	public static int BestHitDaKaCheCount = 0;
 	//坦克
-	public static int BestHitHitTankCount = 0;
+	public static int BestHitTankCount = 0;
 	public static float BestNoHitRunDistance = 0f;
 	public static int BestEscapeUFOCount = 0;
 	public static int BestCombo = 0;

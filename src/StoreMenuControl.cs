@@ -584,7 +584,7 @@ public class StoreMenuControl : MonoBehaviour {
 	/// the new page lands first. With preMoveTo -150, the old page leaves to -150 and the new one
 	/// comes from 150. iTween.Stop clears any tween still running on each object.
 	/// </summary>
-	void ShowVehichlePage(GameObject preObj, GameObject curObj, float preMoveTo) {
+	void ShowVehiclePage(GameObject preObj, GameObject curObj, float preMoveTo) {
 		isMovingPage = true;
 			
         iTween.Stop(preObj);
@@ -639,7 +639,7 @@ public class StoreMenuControl : MonoBehaviour {
                 // Past the last page the index wraps to 0.
                 CurVehiclePageIndex = 0;
             }
-			ShowVehichlePage(PageVehicles[preVehiclePageIndex], PageVehicles[CurVehiclePageIndex], -150);
+			ShowVehiclePage(PageVehicles[preVehiclePageIndex], PageVehicles[CurVehiclePageIndex], -150);
 			AudioManager.Instance.PlaySound("PlainSlide");
 		}
     }
@@ -666,7 +666,7 @@ public class StoreMenuControl : MonoBehaviour {
                 // Wraps -1 to the last page; with 5 pages, -1 becomes 4.
                 CurVehiclePageIndex += PageVehicles.Length;
             }
-            ShowVehichlePage(PageVehicles[preVehiclePageIndex], PageVehicles[CurVehiclePageIndex], 150);
+            ShowVehiclePage(PageVehicles[preVehiclePageIndex], PageVehicles[CurVehiclePageIndex], 150);
 			AudioManager.Instance.PlaySound("PlainSlide");
 		}
     }

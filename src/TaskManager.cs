@@ -221,33 +221,33 @@ public class TaskManager : MonoBehaviour {
                 break;
             case (int)eTaskType.AllGameRun://累计跑够几米
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdf = AllGameRun + (int)(GlobalGameData.CurrentRunDistance * 10);
-                if (asdf < theTaskRequireCount) { return 0; }
+                int totalRun = AllGameRun + (int)(GlobalGameData.CurrentRunDistance * 10);
+                if (totalRun < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.AllGameBoostRun://累计起飞跑够几米
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdfg = AllGameBoostRun + (int)(GlobalGameData.ThisTimeBoostRunDistance * 10);
-                if (asdfg < theTaskRequireCount) { return 0; }
+                int totalBoostRun = AllGameBoostRun + (int)(GlobalGameData.ThisTimeBoostRunDistance * 10);
+                if (totalBoostRun < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.AllGameHitCar://累计撞到N辆汽车
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdfg1 = AllGameHitCar + GlobalGameData.ThisTimeHitCarCount;
-                if (asdfg1 < theTaskRequireCount) { return 0; }
+                int totalHitCar = AllGameHitCar + GlobalGameData.ThisTimeHitCarCount;
+                if (totalHitCar < theTaskRequireCount) { return 0; }
                 break;
              case (int)eTaskType.AllGameHitByYunShi://累计撞到N辆运兵车
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdfg12 = AllGameHitByYunShi + GlobalGameData.ThisTimeHitByYunShiCount;
-                if (asdfg12 < theTaskRequireCount) { return 0; }
+                int totalHitByYunShi = AllGameHitByYunShi + GlobalGameData.ThisTimeHitByYunShiCount;
+                if (totalHitByYunShi < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.AllGameHitJingChe://累计撞到N辆警车
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdfg123 = AllGameHitJingChe + GlobalGameData.ThisTimeHitJingCheCount;
-                if (asdfg123 < theTaskRequireCount) { return 0; }
+                int totalHitJingChe = AllGameHitJingChe + GlobalGameData.ThisTimeHitJingCheCount;
+                if (totalHitJingChe < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.AllGameHitLuZhang://累计撞到N个路障
                 if (!isIncludeAllTypeTask) { return 0; }
-                int asdfg1234 = AllGameHitLuZhang + GlobalGameData.ThisTimeHitLuZhangCount;
-                if (asdfg1234 < theTaskRequireCount) { return 0; }
+                int totalHitLuZhang = AllGameHitLuZhang + GlobalGameData.ThisTimeHitLuZhangCount;
+                if (totalHitLuZhang < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.NoHitRun://不撞上除了空车，路障，卡车以外的车跑够多少米
                 if (GlobalGameData.ThisTimeNoHitRunDistance*10 < theTaskRequireCount) { return 0; }
@@ -307,47 +307,47 @@ public class TaskManager : MonoBehaviour {
             return;
         }
 
-        int asdf1 = 0;
-        int asdf2 = 0;
-        int asdf3 = 0;
-        int asdf4 = 0;
-        int asdf5 = 0;
-        int asdf6 = 0;
+        int totalRun = 0;
+        int totalHitCar = 0;
+        int totalBoostRun = 0;
+        int totalHitJingChe = 0;
+        int totalHitByYunShi = 0;
+        int totalHitLuZhang = 0;
 
         if (isRecordAllGameRun)
         {
-            asdf1 = AllGameRun + (int)(GlobalGameData.CurrentRunDistance * 10);
-            if (isRecord) { PlayerPrefs.SetInt("AllGameRun", asdf1); }
+            totalRun = AllGameRun + (int)(GlobalGameData.CurrentRunDistance * 10);
+            if (isRecord) { PlayerPrefs.SetInt("AllGameRun", totalRun); }
         }
 
         if (isRecordAllGameHitCar)
         {
-            asdf2 = AllGameHitCar + GlobalGameData.ThisTimeHitCarCount;
-            if (isRecord) { PlayerPrefs.SetInt("AllGameHitCar", asdf2); }
+            totalHitCar = AllGameHitCar + GlobalGameData.ThisTimeHitCarCount;
+            if (isRecord) { PlayerPrefs.SetInt("AllGameHitCar", totalHitCar); }
         }
 
         if (isRecordAllGameBoostRun)
         {
-            asdf3 = AllGameBoostRun + (int)(GlobalGameData.ThisTimeBoostRunDistance*10);
-            if (isRecord) { PlayerPrefs.SetInt("AllGameBoostRun",asdf3); }
+            totalBoostRun = AllGameBoostRun + (int)(GlobalGameData.ThisTimeBoostRunDistance*10);
+            if (isRecord) { PlayerPrefs.SetInt("AllGameBoostRun",totalBoostRun); }
         }
 
         if (isRecordAllGameHitJingChe)
         {
-            asdf4 = AllGameHitJingChe + GlobalGameData.ThisTimeHitJingCheCount;
-            if (isRecord) { PlayerPrefs.SetInt("AllGameHitJingChe", asdf4); }
+            totalHitJingChe = AllGameHitJingChe + GlobalGameData.ThisTimeHitJingCheCount;
+            if (isRecord) { PlayerPrefs.SetInt("AllGameHitJingChe", totalHitJingChe); }
         }
 
         if (isRecordAllGameHitByYunShi)
         {
-            asdf5 = AllGameHitByYunShi + GlobalGameData.ThisTimeHitByYunShiCount;
-            if (isRecord) { PlayerPrefs.SetInt("AllGameHitByYunShi", asdf5); }
+            totalHitByYunShi = AllGameHitByYunShi + GlobalGameData.ThisTimeHitByYunShiCount;
+            if (isRecord) { PlayerPrefs.SetInt("AllGameHitByYunShi", totalHitByYunShi); }
         }
 
         if (isRecordAllGameHitLuZhang)
         {
-            asdf6 = AllGameHitLuZhang + GlobalGameData.ThisTimeHitLuZhangCount;
-            if (isRecord) { PlayerPrefs.SetInt("AllGameHitLuZhang", asdf6); }
+            totalHitLuZhang = AllGameHitLuZhang + GlobalGameData.ThisTimeHitLuZhangCount;
+            if (isRecord) { PlayerPrefs.SetInt("AllGameHitLuZhang", totalHitLuZhang); }
         }
 
         for (int i = 0; i < Tasks.Length; i++)
@@ -359,27 +359,27 @@ public class TaskManager : MonoBehaviour {
 
             if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameRun)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf1 + AllTaskInfo.AllGameRunCurStateStringSub);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalRun + AllTaskInfo.AllGameRunCurStateStringSub);
             }
             else if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameBoostRun)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf3 + AllTaskInfo.AllGameRunCurStateStringSub);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalBoostRun + AllTaskInfo.AllGameRunCurStateStringSub);
             }
             else if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameHitCar)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf2);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalHitCar);
             }
             else if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameHitJingChe)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf4);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalHitJingChe);
             }
             else if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameHitByYunShi)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf5);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalHitByYunShi);
             }
             else if ((int)AllTaskInfo.AllTasks[Tasks[i].Index, 4] == (int)eTaskType.AllGameHitLuZhang)
             {
-                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + asdf6);
+                Tasks[i].RefreshDesc2(AllTaskInfo.AllGameRunCurStateStringPre + totalHitLuZhang);
             }
             
 

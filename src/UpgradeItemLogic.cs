@@ -111,8 +111,8 @@ public class UpgradeItemLogic : MonoBehaviour
     private void SetUpgradeDesc()
     {
         int i = 0;
-        string cuteTemp = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 1, 0];
-        int currectIndex = 0;
+        string descText = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 1, 0];
+        int currentIndex = 0;
 
         int cutCharacterCount = AllSkillInfo.CutCharacterCount;
         if ((int)AllSkillInfo.AllSkills[(int)UpgradeCarType, 1, 2] == 0)
@@ -120,94 +120,94 @@ public class UpgradeItemLogic : MonoBehaviour
             cutCharacterCount = AllSkillInfo.CutCharacterCountLong;
         }
 
-        for (i = 0; i <= Mathf.Min(2,cuteTemp.Length / cutCharacterCount); i++)
+        for (i = 0; i <= Mathf.Min(2,descText.Length / cutCharacterCount); i++)
         {
             int tempCount = 0;
 
             if (i == 2)
             {
-                tempCount = cuteTemp.Length - currectIndex;
+                tempCount = descText.Length - currentIndex;
             }
             else
             {
-                tempCount = Mathf.Min(cutCharacterCount, cuteTemp.Length - currectIndex);
+                tempCount = Mathf.Min(cutCharacterCount, descText.Length - currentIndex);
             }
 
-            SkillDesc1[i].Text = cuteTemp.Substring(currectIndex, tempCount);
-            currectIndex += cutCharacterCount;
+            SkillDesc1[i].Text = descText.Substring(currentIndex, tempCount);
+            currentIndex += cutCharacterCount;
         }
 
-        currectIndex = 0;
+        currentIndex = 0;
         cutCharacterCount = AllSkillInfo.CutCharacterCount;
         if ((int)AllSkillInfo.AllSkills[(int)UpgradeCarType, 2, 2] == 0)
         {
             cutCharacterCount = AllSkillInfo.CutCharacterCountLong;
         }
-        cuteTemp = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 2, 0];
+        descText = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 2, 0];
 
-        for (i = 0; i <= Mathf.Min(2,cuteTemp.Length / cutCharacterCount); i++)
+        for (i = 0; i <= Mathf.Min(2,descText.Length / cutCharacterCount); i++)
         {
             int tempCount = 0;
 
             if (i == 2)
             {
-                tempCount = cuteTemp.Length - currectIndex;
+                tempCount = descText.Length - currentIndex;
             }
             else
             {
-                tempCount = Mathf.Min(cutCharacterCount, cuteTemp.Length - currectIndex);
+                tempCount = Mathf.Min(cutCharacterCount, descText.Length - currentIndex);
             }
 
-            SkillDesc2[i].Text = cuteTemp.Substring(currectIndex, tempCount);
-            currectIndex += cutCharacterCount;
+            SkillDesc2[i].Text = descText.Substring(currentIndex, tempCount);
+            currentIndex += cutCharacterCount;
         }
 
         if (UpgradeCount == 3)
         {
-            currectIndex = 0;
+            currentIndex = 0;
             cutCharacterCount = AllSkillInfo.CutCharacterCount;
             if ((int)AllSkillInfo.AllSkills[(int)UpgradeCarType, 3, 2] == 0)
             {
                 cutCharacterCount = AllSkillInfo.CutCharacterCountLong;
             }
-            cuteTemp = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 3, 0];
+            descText = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 3, 0];
 
-            for (i = 0; i <= Mathf.Min(2,cuteTemp.Length / cutCharacterCount); i++)
+            for (i = 0; i <= Mathf.Min(2,descText.Length / cutCharacterCount); i++)
             {
                 int tempCount = 0;
 
                 if (i == 2)
                 {
-                    tempCount = cuteTemp.Length - currectIndex;
+                    tempCount = descText.Length - currentIndex;
                 }
                 else
                 {
-                    tempCount = Mathf.Min(cutCharacterCount, cuteTemp.Length - currectIndex);
+                    tempCount = Mathf.Min(cutCharacterCount, descText.Length - currentIndex);
                 }
 
-                SkillDesc3[i].Text = cuteTemp.Substring(currectIndex, tempCount);
-                currectIndex += cutCharacterCount;
+                SkillDesc3[i].Text = descText.Substring(currentIndex, tempCount);
+                currentIndex += cutCharacterCount;
             }
         }
 
-        cuteTemp = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 0, 0];
+        descText = (string)AllSkillInfo.AllSkills[(int)UpgradeCarType, 0, 0];
 
         int titleCutCharacterCount = AllSkillInfo.TitleCutCharacterCount;
 
-        if (cuteTemp.Length <= titleCutCharacterCount)
+        if (descText.Length <= titleCutCharacterCount)
         {
-            CarDesc[0].Text = cuteTemp;
+            CarDesc[0].Text = descText;
         }
-        else if (cuteTemp.Length <= titleCutCharacterCount * 2 || CarDesc.Length <= 2)
+        else if (descText.Length <= titleCutCharacterCount * 2 || CarDesc.Length <= 2)
         {
-            CarDesc[0].Text = cuteTemp.Substring(0, titleCutCharacterCount);
-            CarDesc[1].Text = cuteTemp.Substring(titleCutCharacterCount, cuteTemp.Length - titleCutCharacterCount);
+            CarDesc[0].Text = descText.Substring(0, titleCutCharacterCount);
+            CarDesc[1].Text = descText.Substring(titleCutCharacterCount, descText.Length - titleCutCharacterCount);
         }
         else
         {
-            CarDesc[0].Text = cuteTemp.Substring(0, titleCutCharacterCount);
-            CarDesc[1].Text = cuteTemp.Substring(titleCutCharacterCount, titleCutCharacterCount);
-            CarDesc[2].Text = cuteTemp.Substring(titleCutCharacterCount * 2, cuteTemp.Length - titleCutCharacterCount * 2);
+            CarDesc[0].Text = descText.Substring(0, titleCutCharacterCount);
+            CarDesc[1].Text = descText.Substring(titleCutCharacterCount, titleCutCharacterCount);
+            CarDesc[2].Text = descText.Substring(titleCutCharacterCount * 2, descText.Length - titleCutCharacterCount * 2);
         }
 
         Upgrade1StarCount = (int)AllSkillInfo.AllSkills[(int)UpgradeCarType, 1, 1];
