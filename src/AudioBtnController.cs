@@ -39,7 +39,7 @@ public class AudioBtnController : MonoBehaviour
 			
 			for(int i=0;i<AudioParent.GetChildCount();i++)
 			{
-				AudioSource audio=AudioParent.GetChild(i).GetComponent<AudioSource>() as AudioSource;
+				AudioSource audio=AudioParent.GetChild(i).GetComponent<AudioSource>();
 				if(isSetActive)
 				{
 				audio.active=true;	
@@ -53,7 +53,7 @@ public class AudioBtnController : MonoBehaviour
 			
 			for(int i=0;i<AudioParent.GetChildCount();i++)
 			{
-				AudioSource audio=AudioParent.GetChild(i).GetComponent<AudioSource>() as AudioSource;
+				AudioSource audio=AudioParent.GetChild(i).GetComponent<AudioSource>();
 				if(isSetActive)
 				{
 				audio.active=false;	

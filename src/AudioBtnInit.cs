@@ -16,7 +16,7 @@ public class AudioBtnInit : MonoBehaviour
 	
 	void LaterSetState()
 	{
-		UIRadioBtn AudioRadioBtn = GetComponent<UIRadioBtn>() as UIRadioBtn;
+		UIRadioBtn AudioRadioBtn = GetComponent<UIRadioBtn>();
 		GlobalGameData.IsAudioOn = PlayerPrefs.GetInt("IsAudioOn",1);
 		if(GlobalGameData.IsAudioOn == 1)
 		{

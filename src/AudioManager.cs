@@ -13,7 +13,7 @@ public class AudioManager : MonoBehaviour {
 		{
 			int rndNum = Random.Range(0,BGs.Length);
 			BGs[rndNum].SetActiveRecursively(true);
-			currtBG=BGs[rndNum].GetComponent<AudioSource>() as AudioSource;
+			currtBG=BGs[rndNum].GetComponent<AudioSource>();
 			
 		}
 	}

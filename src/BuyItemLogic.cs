@@ -301,9 +301,7 @@ public class BuyItemLogic : MonoBehaviour {
 		GlobalGameData.TotalCoin -= TongBoxPrice;
 		PlayerPrefs.SetInt("TotalCoin",GlobalGameData.TotalCoin);
 		TotalCoinText.SetUpCount(GlobalGameData.TotalCoin+TongBoxPrice,GlobalGameData.TotalCoin);
-		BoxType BoxGetType = BoxType.BoxTong;
-		
-		theStoreMenu.GetBox(BoxGetType,0);
+		theStoreMenu.GetBox(BoxType.BoxTong,0);
 		
 		theStoreMenu.ShowBlackMask();
 	}
@@ -322,9 +320,7 @@ public class BuyItemLogic : MonoBehaviour {
 		GlobalGameData.TotalCoin -= SilverBoxPrice;
 		PlayerPrefs.SetInt("TotalCoin",GlobalGameData.TotalCoin);
 		TotalCoinText.SetUpCount(GlobalGameData.TotalCoin+SilverBoxPrice,GlobalGameData.TotalCoin);
-		BoxType BoxGetType = BoxType.BoxSilver;
-
-		theStoreMenu.GetBox(BoxGetType,0);
+		theStoreMenu.GetBox(BoxType.BoxSilver,0);
 
 		theStoreMenu.ShowBlackMask();
 	}
@@ -343,9 +339,7 @@ public class BuyItemLogic : MonoBehaviour {
 		GlobalGameData.TotalCoin -= GoldBoxPrice;
 		PlayerPrefs.SetInt("TotalCoin",GlobalGameData.TotalCoin);
 		TotalCoinText.SetUpCount(GlobalGameData.TotalCoin+GoldBoxPrice,GlobalGameData.TotalCoin);
-		BoxType BoxGetType = BoxType.BoxGold;
-
-		theStoreMenu.GetBox(BoxGetType,0);
+		theStoreMenu.GetBox(BoxType.BoxGold,0);
 		
 		theStoreMenu.ShowBlackMask();
 	}

@@ -350,9 +350,9 @@ public class EndMenuControl : MonoBehaviour
         GlobalGameData.BestCombo = PlayerPrefs.GetInt("BestCombo", 0);
         GlobalGameData.BestHitCarCount = PlayerPrefs.GetInt("BestHitCarCount", 0);
 
-        GameCenterBinding.reportScore((long)((int)(GlobalGameData.BestRunDistance * 10)), GlobalGameData.LBID_BestRunDistance);
-        GameCenterBinding.reportScore((long)GlobalGameData.BestCombo, GlobalGameData.LBID_BestCombo);
-        GameCenterBinding.reportScore((long)GlobalGameData.BestHitCarCount, GlobalGameData.LBID_BestHitCarCount);
+        GameCenterBinding.reportScore((int)(GlobalGameData.BestRunDistance * 10), GlobalGameData.LBID_BestRunDistance);
+        GameCenterBinding.reportScore(GlobalGameData.BestCombo, GlobalGameData.LBID_BestCombo);
+        GameCenterBinding.reportScore(GlobalGameData.BestHitCarCount, GlobalGameData.LBID_BestHitCarCount);
 
         GameCenterBinding.showLeaderboardWithTimeScope(GameCenterLeaderboardTimeScope.AllTime);
 	}

@@ -57,7 +57,7 @@ public class FollowObject : MonoBehaviour {
 					IsOpening = false;
 					OpenCar.gameObject.SetActiveRecursively(false);
 					FollowTarget.gameObject.SetActiveRecursively(true);
-					CarControl theCarControl = FollowTarget.GetComponent<CarControl>() as CarControl;
+					CarControl theCarControl = FollowTarget.GetComponent<CarControl>();
 					theCarControl.Speed = new Vector3(2f, 0f, 0f);
 					FollowTarget.position = new Vector3(OpenCar.gameObject.transform.position.x, 0f, OpenCar.gameObject.transform.position.z);
 					CurrentFollow = FollowTarget;

@@ -298,9 +298,9 @@ public static class GlobalGameData {
 
 		// Distance is reported in tenths and truncated by the int cast. For example, 123.45
 		// becomes 1234.
-		GameCenterBinding.reportScore((long)((int)(BestRunDistance * 10)), LBID_BestRunDistance);
-		GameCenterBinding.reportScore((long)BestCombo, LBID_BestCombo);
-		GameCenterBinding.reportScore((long)BestHitCarCount, LBID_BestHitCarCount);
+		GameCenterBinding.reportScore((int)(BestRunDistance * 10), LBID_BestRunDistance);
+		GameCenterBinding.reportScore(BestCombo, LBID_BestCombo);
+		GameCenterBinding.reportScore(BestHitCarCount, LBID_BestHitCarCount);
 	}
 
 	//IAP

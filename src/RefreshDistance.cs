@@ -11,7 +11,6 @@ public class RefreshDistance : MonoBehaviour {
         GlobalGameData.DeltaDistance = 0f;
         GlobalGameData.CurrentRunDistance = 0f;
         Time.timeScale = 1;
-        float StartTimeTemp = PlayerPrefs.GetFloat("BsetDistance", 0);
         ChangeStateDistance = 200;
 	}
 	

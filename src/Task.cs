@@ -55,15 +55,14 @@ public class Task : MonoBehaviour {
         else
         {
             string theDesc = (string)AllTaskInfo.AllTasks[index,2];
-            string theDesc3 = theDesc2;
 
             first_Box_Type = (int)AllTaskInfo.AllTasks[index,0];
             second_Box_Type = (int)AllTaskInfo.AllTasks[index,1];
 
-            if (theDesc != null && theDesc3.Length != 0)
+            if (theDesc != null && theDesc2.Length != 0)
             {
                 DescTwo_1.Text = theDesc;
-                DescTwo_2.Text = theDesc3;
+                DescTwo_2.Text = theDesc2;
             }
             else
             {

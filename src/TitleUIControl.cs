@@ -389,7 +389,7 @@ public class TitleUIControl : MonoBehaviour
 		GlobalGameData.BestRunDistance = PlayerPrefs.GetFloat("BestRunDistance", 0f);
 		GlobalGameData.BestCombo = PlayerPrefs.GetInt("BestCombo", 0);
 		GlobalGameData.BestHitCarCount = PlayerPrefs.GetInt("BestHitCarCount", 0);
-		GameCenterBinding.reportScore((long)(int)(GlobalGameData.BestRunDistance * 10f), GlobalGameData.LBID_BestRunDistance);
+		GameCenterBinding.reportScore((int)(GlobalGameData.BestRunDistance * 10f), GlobalGameData.LBID_BestRunDistance);
 		GameCenterBinding.reportScore(GlobalGameData.BestCombo, GlobalGameData.LBID_BestCombo);
 		GameCenterBinding.reportScore(GlobalGameData.BestHitCarCount, GlobalGameData.LBID_BestHitCarCount);
 		GameCenterBinding.showLeaderboardWithTimeScope(GameCenterLeaderboardTimeScope.AllTime);
