@@ -241,19 +241,19 @@ public class CarControl : MonoBehaviour
         switch (MagnetLevel)
         {
             case 1:
-                HaveCoinCollectionTimeMax = 15f;
+                HaveCoinCollectionTimeMax = GlobalGameData.MagnetLastTime[0];
                 break;
             case 2:
-                HaveCoinCollectionTimeMax = 20f;
+                HaveCoinCollectionTimeMax = GlobalGameData.MagnetLastTime[1];
                 break;
             case 3:
-                HaveCoinCollectionTimeMax = 25f;
+                HaveCoinCollectionTimeMax = GlobalGameData.MagnetLastTime[2];
                 break;
             case 4:
-                HaveCoinCollectionTimeMax = 30f;
+                HaveCoinCollectionTimeMax = GlobalGameData.MagnetLastTime[3];
                 break;
             case 5:
-                HaveCoinCollectionTimeMax = 40f;
+                HaveCoinCollectionTimeMax = GlobalGameData.MagnetLastTime[4];
                 break;
         }
 
@@ -1673,7 +1673,7 @@ public class CarControl : MonoBehaviour
 
             if (GlobalGameData.CurrentCarType == CarType.LBJN || GlobalGameData.CurrentCarType == CarType.Last)
             {
-                if (ReduceMP(ReduceHP_UFO / 1))
+                if (ReduceMP(ReduceHP_UFO))
                 {
                     if (Shield != null && ShieldOnObj != null && !ShieldOnObj.active)
                     {
@@ -2020,8 +2020,7 @@ public class CarControl : MonoBehaviour
         GenerateCoinPosition = position;
         for (int i = 0; i < count; i++)
         {
-            int funcIndex = i;
-            funcIndex = Mathf.Min(7, funcIndex);
+            int funcIndex = Mathf.Min(7, i);
             Invoke("CreateBigCoin" + funcIndex, 0.1f * i);
         }
     }
