@@ -22,12 +22,12 @@ public class TitleTextShake : MonoBehaviour {
     void OnShakeRight()
     {
         iTween.MoveTo(gameObject, iTween.Hash("x", origPos.x - ShakeDistance, "time", 0.5f, 
-                                "oncomplete", "OnShakeLeft", "completetarget", gameObject, "easetype", "easeInOutSine"));
+                                "oncomplete", "OnShakeLeft", "oncompletetarget", gameObject, "easetype", "easeInOutSine"));
     }
     void OnShakeLeft()
     {
         iTween.MoveTo(gameObject, iTween.Hash("x", origPos.x + ShakeDistance, "time", 0.5f,
-                                "oncomplete", "OnShakeRight", "completetarget", gameObject, "easetype", "easeInOutSine"));
+                                "oncomplete", "OnShakeRight", "oncompletetarget", gameObject, "easetype", "easeInOutSine"));
     }
     public void StopShake()
     {
