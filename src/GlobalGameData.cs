@@ -50,7 +50,7 @@ public static class GlobalGameData {
 
 	public static int ThisTimeHitCarCount = 0;
 
-	//云霄车
+	//运钞车
 	public static int ThisTimeHitYunChaoCheCount = 0;
 	//警车
 	public static int ThisTimeHitJingCheCount = 0;
@@ -60,7 +60,7 @@ public static class GlobalGameData {
 	public static int ThisTimeHitTankCount = 0;
 	//陨石
 	public static int ThisTimeHitByYunShiCount = 0;
-	//炉子
+	//路障
 	public static int ThisTimeHitLuZhangCount = 0;
 
 	public static float ThisTimeNoHitRunDistance = 0f;
@@ -85,7 +85,7 @@ public static class GlobalGameData {
 	public static float BestBoostRunDistance = 0f;
 	public static float BestOneTimeBoostRunDistance = 0f;
 	public static int BestHitCarCount = 0;
-	//云霄车
+	//运钞车
 	public static int BestHitYunChaoCheCount = 0;
 	//警车
 	public static int BestHitJingCheCount = 0;
@@ -184,7 +184,7 @@ public static class GlobalGameData {
 		ThisTimeCoin = 0;
 
 		ThisTimeHitCarCount = 0;
-		//云霄车
+		//运钞车
 		ThisTimeHitYunChaoCheCount = 0;
 		//警车
 		ThisTimeHitJingCheCount = 0;
@@ -194,7 +194,7 @@ public static class GlobalGameData {
 		ThisTimeHitTankCount = 0;
 		//陨石
 		ThisTimeHitByYunShiCount = 0;
-		//炉子
+		//路障
 		ThisTimeHitLuZhangCount = 0;
 
 		ThisTimeNoHitRunDistance = 0f;

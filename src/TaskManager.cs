@@ -213,7 +213,7 @@ public class TaskManager : MonoBehaviour {
             case (int)eTaskType.OneGameHitCar://撞上汽车N辆
                 if (GlobalGameData.ThisTimeHitCarCount < theTaskRequireCount) { return 0; }
                 break;
-            case (int)eTaskType.OneGameHitYunChaoChe://撞到混凝土搅拌车N辆
+            case (int)eTaskType.OneGameHitYunChaoChe://撞到运钞车N辆
                 if (GlobalGameData.ThisTimeHitYunChaoCheCount < theTaskRequireCount) { return 0; }
                 break;
             case (int)eTaskType.OneGameHitJingChe://撞到警车N辆
@@ -234,7 +234,7 @@ public class TaskManager : MonoBehaviour {
                 int totalHitCar = AllGameHitCar + GlobalGameData.ThisTimeHitCarCount;
                 if (totalHitCar < theTaskRequireCount) { return 0; }
                 break;
-             case (int)eTaskType.AllGameHitByYunShi://累计撞到N辆运兵车
+             case (int)eTaskType.AllGameHitByYunShi://累计被陨石撞到N次
                 if (!isIncludeAllTypeTask) { return 0; }
                 int totalHitByYunShi = AllGameHitByYunShi + GlobalGameData.ThisTimeHitByYunShiCount;
                 if (totalHitByYunShi < theTaskRequireCount) { return 0; }
