@@ -1425,7 +1425,7 @@ public class CarControl : MonoBehaviour
             {
                 return;
             }
-            if (!isHited)
+            if (!isHit)
             {
                 Speed.x = MinSpeedX;
                 Speed.y = Speed.z = 0;
@@ -2171,13 +2171,13 @@ public class CarControl : MonoBehaviour
                     Speed.z -= dist.z * 4;
                 }
 
-                bool isHittedReduceSpeed = false;
+                bool isHitReduceSpeed = false;
                 if (!isHitFront)
                 {
                     if (otherCollider.gameObject.tag == "BigCar" && GlobalGameData.CurrentCarType != CarType.Tank)
                     {
                         Hurt(ReduceHP_Car, true);
-                        isHittedReduceSpeed = true;
+                        isHitReduceSpeed = true;
                         AudioManager.Instance.PlaySound("CarBigHitSide");
                     }
                     else if (GlobalGameData.CurrentCarType != CarType.Tank)
@@ -2200,7 +2200,7 @@ public class CarControl : MonoBehaviour
                                 }
                                 else if (Hurt(ReduceHP_Car, true) > 0)
                                 {
-                                    isHittedReduceSpeed = true;
+                                    isHitReduceSpeed = true;
                                 }
 
                                 if (otherCollider.gameObject.tag == "Car")
@@ -2241,7 +2241,7 @@ public class CarControl : MonoBehaviour
 
                     }
                 }
-                if (curEnemyControl != null && !isHittedReduceSpeed)
+                if (curEnemyControl != null && !isHitReduceSpeed)
                 {
                     if (GlobalGameData.CurrentCarType == CarType.Tank)
                     {
@@ -2428,22 +2428,22 @@ public class CarControl : MonoBehaviour
 
     private float OneTimeBoost;
 
-    private bool isHited;
+    private bool isHit;
     private Vector3 hitSpeed;
-    private bool isHitedByPlayer;
+    private bool isHitByPlayer;
     public void OnHit(Vector3 otherPosition, float force, bool hitByPlayer)
     {
-        isHitedByPlayer = hitByPlayer;
+        isHitByPlayer = hitByPlayer;
         Debug.Log("F:" + force);
         if (IsInControl)
         {
             return;
         }
-        if (isHited)
+        if (isHit)
         {
             return;
         }
-        isHited = true;
+        isHit = true;
         Vector3 temp = transform.position - otherPosition;
 
         if (Mathf.Abs(temp.z) < 0.1f)

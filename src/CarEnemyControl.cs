@@ -34,7 +34,7 @@ public class CarEnemyControl : MonoBehaviour
     public EnemyManager theEnemyManager;
     public GameObject DestroyEffect;
 
-    private bool isHited;
+    private bool isHit;
     private Vector3 hitSpeed;
     private bool isPressed;
     private bool isDestroyed;
@@ -46,7 +46,7 @@ public class CarEnemyControl : MonoBehaviour
         {
             Speed = Vector3.zero;
         }
-        else if (!isHited)
+        else if (!isHit)
         {
             Speed.x = MinSpeedX;
             Speed.y = Speed.z = 0;
@@ -74,11 +74,11 @@ public class CarEnemyControl : MonoBehaviour
 
     public void OnHit(Vector3 otherPosition, float force, bool hitByPlayer)
     {
-        if (isHited)
+        if (isHit)
         {
             return;
         }
-        isHited = true;
+        isHit = true;
         if (hitByPlayer)
         {
             CountHit();

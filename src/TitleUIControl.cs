@@ -174,7 +174,7 @@ public class TitleUIControl : MonoBehaviour
 		Fire1.emit = true;
 		Fire2.emit = true;
 		FireTop.emit = true;
-		iTween.MoveTo(TitleBoard, iTween.Hash("y", 0, "islocal", true, "time", 1.6f, "easetype", iTween.EaseType.easeOutBounce, "oncomplete", "OnTitleBoardDroped", "oncompletetarget", base.gameObject));
+		iTween.MoveTo(TitleBoard, iTween.Hash("y", 0, "islocal", true, "time", 1.6f, "easetype", iTween.EaseType.easeOutBounce, "oncomplete", "OnTitleBoardDropped", "oncompletetarget", base.gameObject));
 		iTween.MoveTo(LineAll, iTween.Hash("y", 0, "islocal", true, "time", 1.5f, "easetype", iTween.EaseType.easeOutBounce));
 		iTween.RotateTo(LightBPoint, iTween.Hash("z", 30, "time", 1, "easetype", iTween.EaseType.easeInOutSine, "oncomplete", "OnLightBUp", "oncompletetarget", base.gameObject));
 		iTween.MoveTo(StoreControl.gameObject, iTween.Hash("y", -260, "islocal", true, "time", 1.5f, "easetype", iTween.EaseType.easeOutBounce));
@@ -212,7 +212,7 @@ public class TitleUIControl : MonoBehaviour
 		TitleAll.SetActiveRecursively(false);
 	}
 
-	private void OnTitleBoardDroped()
+	private void OnTitleBoardDropped()
 	{
 		iTween.MoveTo(TitleBoard, iTween.Hash("y", 4, "islocal", true, "time", 1.6f, "easetype", iTween.EaseType.easeInOutSine, "oncomplete", "OnTitleBoardDown", "oncompletetarget", base.gameObject));
 	}
